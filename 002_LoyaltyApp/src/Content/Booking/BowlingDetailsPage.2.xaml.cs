@@ -1,0 +1,189 @@
+using LoyaltyApp.Content.Base;
+using LoyaltyApp.Content.Base.Controls;
+using LoyaltyApp.Localization;
+using Syncfusion.XForms.Border;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.TextInputLayout;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LoyaltyApp.Content.Booking
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BowlingDetailsPage : LoyaltyGeneralContentPage
+    {
+        /// <summary>
+        /// Builds the visual tree for one player entry; every binding is relative to the item's
+        /// BindingContext, which must expose Hint, Name, ClearCommand and IsBampersOn.
+        /// </summary>
+        private View LoadDataTemplate()
+        {
+            var root = new Grid();
+
+            var stack = new SfBorder()
+            {
+                Margin = new Thickness(10, 5, 10, 5),
+                HasShadow = true,
+                BackgroundColor = Color.White,
+                ShadowColor = Color.LightGray,
+                CornerRadius = new Thickness(8),
+                BorderColor = Color.White
+            };
+
+            var grid = new Grid()
+            {
+                RowSpacing = 0,
+                ColumnSpacing = 0,
+                RowDefinitions = {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto }
+                }
+            };
+
+            var namesViewBox = new StackLayout()
+            {
+                Orientation = StackOrientation.Vertical
+            };
+            Grid.SetRow(namesViewBox, 0);
+
+            var input = new SfTextInputLayout
+            {
+                TrailingViewPosition = ViewPosition.Inside,
+                ContainerBackgroundColor = Color.Transparent
+            };
+            input.SetBinding(SfTextInputLayout.HintProperty, new Binding("Hint"));
+
+            // The image source is resolved from the name "Clear" by the platform, and the tint
+            // comes from the "WhiteTwo" application resource, which must exist or the cast throws.
+            var imgClear = new ImageView()
+            {
+                Source = (ImageSource)(new ImageSourceConverter()).ConvertFromInvariantString("Clear"),
+                Foreground = (Color)Application.Current.Resources["WhiteTwo"],
+                HeightRequest = 22,
+                WidthRequest = 22,
+            };
+
+            var imgClearCommand = new TapGestureRecognizer();
+            // Tapping the clear icon runs the item's ClearCommand; nothing else here clears the
+            // text.
+            imgClearCommand.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ClearCommand"));
+            imgClear.GestureRecognizers.Add(imgClearCommand);
+
+            input.TrailingView = imgClear;
+
+            var entry = new Entry
+            {
+                TextColor = (Color)Application.Current.Resources["BlackTwo"],
+                FontFamily = (string)Application.Current.Resources["RegularFontFamily"],
+                FontSize = 16
+            };
+            entry.SetBinding(Entry.TextProperty, new Binding("Name"));
+
+            input.InputView = entry;
+
+            namesViewBox.Children.Add(input);
+
+            grid.Children.Add(namesViewBox);
+
+            var additionalBox = new Grid()
+            {
+                Margin = new Thickness(10, 0, 10, 10),
+                ColumnDefinitions = {
+                    new ColumnDefinition { Width = GridLength.Auto },
+                    new ColumnDefinition { Width = GridLength.Star }
+                }
+            };
+            // Row 1 places the bumper switch below the name input.
+            Grid.SetRow(additionalBox, 1);
+
+            var additionalText = new Label()
+            {
+                Text = ResourceStrings.AddNamesPopupPage_AddBumpers,
+                TextColor = Color.Black,
+                FontFamily = (string)Application.Current.Resources["RegularFontFamily"],
+                HorizontalOptions = LayoutOptions.Start,
+                FontSize = 16
+            };
+            Grid.SetColumn(additionalText, 0);
+
+            additionalBox.Children.Add(additionalText);
+
+            // Right-aligned in the star column so the yes/no text and switch sit at the card's far
+            // edge while the caption stays at the start.
+            var bampersInfoBox = new StackLayout()
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.End
+            };
+            Grid.SetColumn(bampersInfoBox, 1);
+
+            var infoLabelOne = new Label()
+            {
+                Text = ResourceStrings.AddNamesPopupPage_No,
+                TextColor = Color.Black,
+                FontFamily = (string)Application.Current.Resources["RegularFontFamily"],
+                Margin = new Thickness(0, 0, 10, 0),
+                FontSize = 16
+            };
+            // DataTrigger compares the bound value after converting the string "True" to the
+            // property's type, so a bool IsBampersOn matches here; this trigger swaps the label to
+            // the "yes" text.
+            infoLabelOne.Triggers.Add(new DataTrigger(typeof(Label))
+            {
+                Binding = new Binding("IsBampersOn"),
+                Value = "True",
+                Setters = { new Setter { Property = Label.TextProperty, Value = ResourceStrings.AddNamesPopupPage_Yes } }
+            });
+            // Restores the "no" text when IsBampersOn goes back to false, because the Text set in
+            // the initializer is not reapplied once the first trigger's setter is removed.
+            infoLabelOne.Triggers.Add(new DataTrigger(typeof(Label))
+            {
+                Binding = new Binding("IsBampersOn"),
+                Value = "False",
+                Setters = { new Setter { Property = Label.TextProperty, Value = ResourceStrings.AddNamesPopupPage_No } }
+            });
+            bampersInfoBox.Children.Add(infoLabelOne);
+
+            var bampersSwitch = new SfSwitch()
+            {
+                VisualType = VisualType.Custom
+            };
+            // Without a Mode, this binding uses SfSwitch's default binding mode for IsOn, which
+            // decides whether toggling writes back to IsBampersOn.
+            bampersSwitch.SetBinding(SfSwitch.IsOnProperty, new Binding("IsBampersOn"));
+
+            // SfSwitch with VisualType.Custom takes its appearance from SwitchSettings set through
+            // visual states; the group must be named "CommonStates" and the states "On" and "Off"
+            // for the switch to apply them.
+            VisualStateGroup visualStateGroup = new VisualStateGroup() { Name = "CommonStates" };
+            VisualState onState = new VisualState() { Name = "On" };
+            // Track is 44 by 25 with corner radius 22 and thumb 20 by 20, so the thumb leaves 2.5
+            // units above and below it inside the track; the off state keeps the same sizes so the
+            // switch does not jump between states.
+            onState.Setters.Add(new Setter { Property = SfSwitch.SwitchSettingsProperty, Value = new DefaultSwitchSettings<OnState> { ThumbBorderColor = Color.White, ThumbBorderWidth = 1d, ThumbColor = Color.White, ThumbHeightRequest = 20, ThumbWidthRequest = 20, TrackBorderColor = (Color)Xamarin.Forms.Application.Current.Resources["DarkMint"], TrackBorderWidth=1, TrackColor = (Color)Xamarin.Forms.Application.Current.Resources["DarkMint"], TrackHeightRequest = 25, TrackWidthRequest = 44, TrackCornerRadius = 22 } });
+
+            visualStateGroup.States.Add(onState);
+
+            VisualState offState = new VisualState() { Name = "Off" };
+            offState.Setters.Add(new Setter { Property = SfSwitch.SwitchSettingsProperty, Value = new DefaultSwitchSettings<OffState> { ThumbBorderColor = (Color)Xamarin.Forms.Application.Current.Resources["Heather"], ThumbBorderWidth=1, ThumbColor = (Color)Xamarin.Forms.Application.Current.Resources["Heather"], ThumbHeightRequest = 20, ThumbWidthRequest = 20, TrackBorderColor = (Color)Xamarin.Forms.Application.Current.Resources["WhiteHeather"], 
+                TrackBorderWidth=1, TrackColor = Color.White, TrackHeightRequest = 25, TrackWidthRequest = 44, TrackCornerRadius = 22 } });
+
+            visualStateGroup.States.Add(offState);
+
+            VisualStateManager.GetVisualStateGroups(bampersSwitch).Add(visualStateGroup);
+
+            bampersInfoBox.Children.Add(bampersSwitch);
+            additionalBox.Children.Add(bampersInfoBox);
+
+            grid.Children.Add(additionalBox);
+
+            stack.Content = grid;
+
+            // The outer Grid wraps the border so the border's margin spaces cards apart inside the
+            // list cell.
+            root.Children.Add(stack);
+
+            return root;
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using MelreVio.App.Content.ViewModels;
+using LoyaltyApp.Content.InternetConnection;
+using LoyaltyApp.Content.Main;
+using LoyaltyApp.Infrastructure.Analytics;
+using LoyaltyApp.Infrastructure.Configuration;
+using LoyaltyApp.Infrastructure.PushNotifications;
+using LoyaltyApp.Infrastructure.Session;
+using LoyaltyApp.IOC;
+using LoyaltyApp.Localization;
+using TinyIoC;
+using Xamarin.Forms;
+
+namespace LoyaltyApp.Content
+{
+	public class LoadingViewModel : ContentPageViewModelBase
+	{
+		Thickness _ImageMargin;
+		public Thickness ImageMargin
+		{
+			get { return _ImageMargin; }
+			set { SetField(ref _ImageMargin, value); }
+		}
+
+		public async Task Initialize()
+		{
+			WorkStart(ResourceStrings.LoadingPage_Loading);
+
+			// Registration must finish before any Resolve below, or the analytics and session
+			// services will not be found.
+			await ConfigureTinyIoC();
+
+			WorkStart(ResourceStrings.LoadingPage_ConfiguringAnalytics);
+			var serverState = ExchangeSetup.GetNetworkAndServerState();
+			TinyIoCContainer.Current.Resolve<IAnalyticsService>().Initialize();
+
+			if (serverState == ServerState.Responding)
+			{
+				WorkStart(ResourceStrings.LoadingPage_GettingApplicationInformation);
+				var sessionData = TinyIoCContainer.Current.Resolve<ISessionData>();
+				await sessionData.Initialize(serverState);
+
+				WorkStart(ResourceStrings.LoadingPage_GettingYourPersonalData);
+				var userFromSessionExists = sessionData.Account.IsUserStoredInSession;
+				// The sign-in result replaces the flag, so a failed sign-in falls through to guest
+				// access or the login page.
+				if (userFromSessionExists)
+					userFromSessionExists = await sessionData.Account.SignIn();
+
+				if (userFromSessionExists)
+				{
+					Application.Current.MainPage = new MainPage();
+					App.AfterInitialiazaitionAction?.Invoke();
+				}
+				else if (sessionData.AppData.AllowAnonymous)
+				{
+					Application.Current.MainPage = new MainPage();
+					App.AfterInitialiazaitionAction?.Invoke();
+				}
+				else
+					AppNavigation.ShowLoginPage();
+			}
+			else
+				Application.Current.MainPage = new InternetConnectionPage(serverState);
+
+			WorkEnded(null);
+		}
+
+		async Task ConfigureTinyIoC()
+		{
+			// Runs off the calling thread so the loading step stays on screen during assembly
+			// scanning.
+			await Task.Factory.StartNew(() =>
+			{
+				// Only assemblies already loaded whose names start with these prefixes are
+				// scanned.
+				var assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.StartsWith("LoyaltyApp.", StringComparison.Ordinal) || a.FullName.StartsWith("MelreVio.", StringComparison.Ordinal));
+				TinyIoCContainer.Current.AutoRegister(assemblies);
+
+				TinyIoCContainer.Current.Resolve<IPushNotificationsService>().Configure(PushNotificationsServiceConfiguration.Default);
+			});
+		}
+	}
+}

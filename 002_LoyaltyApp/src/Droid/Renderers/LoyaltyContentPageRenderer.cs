@@ -1,0 +1,34 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Android.Content;
+using Android.App;
+using LoyaltyApp.Droid.Renderers;
+
+[assembly: ExportRenderer(typeof(Page), typeof(LoyaltyContentPageRenderer))]
+namespace LoyaltyApp.Droid.Renderers
+{
+    /// <summary>
+    /// Registered for Page, so it applies to every page in the app.
+    /// </summary>
+    public class LoyaltyContentPageRenderer : PageRenderer
+    {
+
+        public LoyaltyContentPageRenderer(Context context) : base(context) { }
+
+        /// <summary>
+        /// Pages resize above the keyboard while attached and go back to AdjustNothing on detach. A
+        /// context that isn't an Activity is skipped.
+        /// </summary>
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            (Context as Activity)?.Window.SetSoftInputMode(Android.Views.SoftInput.AdjustResize);
+        }
+
+        protected override void OnDetachedFromWindow()
+        {
+            base.OnDetachedFromWindow();
+            (Context as Activity)?.Window.SetSoftInputMode(Android.Views.SoftInput.AdjustNothing);
+        }
+    }
+}

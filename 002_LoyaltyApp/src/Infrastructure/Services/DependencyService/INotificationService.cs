@@ -1,0 +1,10 @@
+namespace LoyaltyApp.Infrastructure.Services.DependencyService
+{
+	public interface INotificationService
+	{
+		/// <summary>
+		/// Resets the notification count.
+		/// </summary>
+		void ResetNotificationNumber();
+	}
+}
