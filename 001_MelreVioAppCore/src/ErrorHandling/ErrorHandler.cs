@@ -84,7 +84,7 @@ namespace MelreVio.App.Core.ErrorHandling
     {
         public ErrorHandlerExchangeService(ICurrentLocaleProvider localizationService) : base (localizationService)
         {
-            this.BaseAddress = new Uri("http://errorhandler.example");
+            this.BaseAddress = new Uri(Environment.GetEnvironmentVariable("MELREVIO_ERRORHANDLER_URL") ?? "http://errorhandler.example");
         }
     }
 
