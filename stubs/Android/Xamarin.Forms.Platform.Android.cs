@@ -73,6 +73,26 @@ namespace Xamarin.Forms
             DependencyService.Register<Deserializer>();
         }
 
+        /// <summary>
+        /// The app's private files, in the data folder.
+        /// </summary>
+        sealed class AppStore : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "files", path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
+
         sealed class PlatformServices : IPlatformServices
         {
             readonly Handler _Main = new Handler(Looper.MainLooper);
@@ -121,7 +141,7 @@ namespace Xamarin.Forms
 
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException("This phone shows no images.");
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("This phone shows no images.");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
 
             /// <summary>
             /// Hands the address to the app that opens it; the phone has a browser, a dialer and a
