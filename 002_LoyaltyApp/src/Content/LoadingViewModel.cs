@@ -36,7 +36,7 @@ namespace LoyaltyApp.Content
 			var serverState = ExchangeSetup.GetNetworkAndServerState();
 			TinyIoCContainer.Current.Resolve<IAnalyticsService>().Initialize();
 
-			if (serverState == ServerState.Responding)
+			if (serverState == ServerState.OK)
 			{
 				WorkStart(ResourceStrings.LoadingPage_GettingApplicationInformation);
 				var sessionData = TinyIoCContainer.Current.Resolve<ISessionData>();

@@ -28,7 +28,6 @@ namespace LoyaltyApp.Content
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			InitializeComponent();
 		}
         /// <summary>
         /// Borders scale with screen width: a width of 400 gives radius 2 and thickness 4.

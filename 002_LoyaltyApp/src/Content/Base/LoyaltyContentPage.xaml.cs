@@ -1,4 +1,3 @@
-using LoyaltyApp.Infrastructure.Messenger;
 using LoyaltyApp.Infrastructure.Session;
 using MelreVio.App.Content.ContentPages;
 using System.Threading.Tasks;
@@ -27,7 +26,7 @@ namespace LoyaltyApp.Content.Base
             (
                 nameof(IsWatermarkVisible),
                 typeof(bool),
-                typeof(LoyaltyBaseContentPage),
+                typeof(LoyaltyContentPage),
                 false,
                 BindingMode.OneWay,
                 null
@@ -112,11 +111,11 @@ namespace LoyaltyApp.Content.Base
             {
                 var session = TinyIoC.TinyIoCContainer.Current.Resolve<ISessionData>();
 
-                if (session.AppData.LicenseType == Infrastructure.Services.LicenseType.Expired)
+                if (session.AppData.LicenseType == Infrastructure.Services.LoyaltyAppSetup.LoyaltyLicenseType.None)
                 {
                     // The popup is pushed on every appearance while the licence stays expired,
                     // including on return from another page.
-                    await Application.Current.MainPage.Navigation.PushPopupAsync(new LicensePopupPage(session));
+                    await Xamarin.Forms.Application.Current.MainPage.Navigation.PushPopupAsync(new LicensePopupPage(session));
                 }
             }
         }
@@ -130,7 +129,7 @@ namespace LoyaltyApp.Content.Base
             // Pops only when some popup is open; with an empty stack nothing is called.
             if (PopupNavigation.Instance.PopupStack.Count > 0)
             {
-                await Application.Current.MainPage.Navigation.PopAllPopupAsync();
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PopAllPopupAsync();
             }
         }
 

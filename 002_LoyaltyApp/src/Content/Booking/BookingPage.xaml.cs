@@ -1,17 +1,8 @@
 using System;
-using Akavache;
 using MelreVio.App.Core.Localization;
-using MelreVio.App.Core.Localization.Cultures;
-using MelreVio.App.Core.Models;
-using MelreVio.App.Core.Service.UserService;
-using MelreVio.App.Core.ViewModels.Package;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LoyaltyApp.Service.GeneralData;
 using LoyaltyApp.Content.Base;
-using LoyaltyApp.Models.Account;
-using CarouselView.FormsPlugin.Abstractions;
-using LoyaltyApp.Content.Models;
 using LoyaltyApp.Content.Booking.SubReservationTemplates;
 
 namespace LoyaltyApp.Content.Booking

@@ -54,11 +54,11 @@ namespace LoyaltyApp.Content.Booking
             input.SetBinding(SfTextInputLayout.HintProperty, new Binding("Hint"));
 
             // The image source is resolved from the name "Clear" by the platform, and the tint
-            // comes from the "WhiteTwo" application resource, which must exist or the cast throws.
+            // comes from the page's "WhiteTwo" resource.
             var imgClear = new ImageView()
             {
                 Source = (ImageSource)(new ImageSourceConverter()).ConvertFromInvariantString("Clear"),
-                Foreground = (Color)Application.Current.Resources["WhiteTwo"],
+                Foreground = (Color)LookupStaticResource("WhiteTwo"),
                 HeightRequest = 22,
                 WidthRequest = 22,
             };
@@ -73,8 +73,8 @@ namespace LoyaltyApp.Content.Booking
 
             var entry = new Entry
             {
-                TextColor = (Color)Application.Current.Resources["BlackTwo"],
-                FontFamily = (string)Application.Current.Resources["RegularFontFamily"],
+                TextColor = (Color)LookupStaticResource("BlackTwo"),
+                FontFamily = (string)LookupStaticResource("RegularFontFamily"),
                 FontSize = 16
             };
             entry.SetBinding(Entry.TextProperty, new Binding("Name"));
@@ -100,7 +100,7 @@ namespace LoyaltyApp.Content.Booking
             {
                 Text = ResourceStrings.AddNamesPopupPage_AddBumpers,
                 TextColor = Color.Black,
-                FontFamily = (string)Application.Current.Resources["RegularFontFamily"],
+                FontFamily = (string)LookupStaticResource("RegularFontFamily"),
                 HorizontalOptions = LayoutOptions.Start,
                 FontSize = 16
             };
@@ -121,7 +121,7 @@ namespace LoyaltyApp.Content.Booking
             {
                 Text = ResourceStrings.AddNamesPopupPage_No,
                 TextColor = Color.Black,
-                FontFamily = (string)Application.Current.Resources["RegularFontFamily"],
+                FontFamily = (string)LookupStaticResource("RegularFontFamily"),
                 Margin = new Thickness(0, 0, 10, 0),
                 FontSize = 16
             };
@@ -160,12 +160,12 @@ namespace LoyaltyApp.Content.Booking
             // Track is 44 by 25 with corner radius 22 and thumb 20 by 20, so the thumb leaves 2.5
             // units above and below it inside the track; the off state keeps the same sizes so the
             // switch does not jump between states.
-            onState.Setters.Add(new Setter { Property = SfSwitch.SwitchSettingsProperty, Value = new DefaultSwitchSettings<OnState> { ThumbBorderColor = Color.White, ThumbBorderWidth = 1d, ThumbColor = Color.White, ThumbHeightRequest = 20, ThumbWidthRequest = 20, TrackBorderColor = (Color)Xamarin.Forms.Application.Current.Resources["DarkMint"], TrackBorderWidth=1, TrackColor = (Color)Xamarin.Forms.Application.Current.Resources["DarkMint"], TrackHeightRequest = 25, TrackWidthRequest = 44, TrackCornerRadius = 22 } });
+            onState.Setters.Add(new Setter { Property = SfSwitch.SwitchSettingsProperty, Value = new DefaultSwitchSettings<OnState> { ThumbBorderColor = Color.White, ThumbBorderWidth = 1d, ThumbColor = Color.White, ThumbHeightRequest = 20, ThumbWidthRequest = 20, TrackBorderColor = (Color)LookupStaticResource("DarkMint"), TrackBorderWidth=1, TrackColor = (Color)LookupStaticResource("DarkMint"), TrackHeightRequest = 25, TrackWidthRequest = 44, TrackCornerRadius = 22 } });
 
             visualStateGroup.States.Add(onState);
 
             VisualState offState = new VisualState() { Name = "Off" };
-            offState.Setters.Add(new Setter { Property = SfSwitch.SwitchSettingsProperty, Value = new DefaultSwitchSettings<OffState> { ThumbBorderColor = (Color)Xamarin.Forms.Application.Current.Resources["Heather"], ThumbBorderWidth=1, ThumbColor = (Color)Xamarin.Forms.Application.Current.Resources["Heather"], ThumbHeightRequest = 20, ThumbWidthRequest = 20, TrackBorderColor = (Color)Xamarin.Forms.Application.Current.Resources["WhiteHeather"], 
+            offState.Setters.Add(new Setter { Property = SfSwitch.SwitchSettingsProperty, Value = new DefaultSwitchSettings<OffState> { ThumbBorderColor = (Color)LookupStaticResource("Heather"), ThumbBorderWidth=1, ThumbColor = (Color)LookupStaticResource("Heather"), ThumbHeightRequest = 20, ThumbWidthRequest = 20, TrackBorderColor = (Color)LookupStaticResource("WhiteHeather"), 
                 TrackBorderWidth=1, TrackColor = Color.White, TrackHeightRequest = 25, TrackWidthRequest = 44, TrackCornerRadius = 22 } });
 
             visualStateGroup.States.Add(offState);

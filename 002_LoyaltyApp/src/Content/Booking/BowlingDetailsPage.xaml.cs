@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using LoyaltyApp.Content.Booking.BowlingModels;
 using LoyaltyApp.Content.Converters;
 using LoyaltyApp.Localization;
 using Syncfusion.ListView.XForms;
@@ -8,6 +11,15 @@ using Xamarin.Forms;
 namespace LoyaltyApp.Content.Booking {
 
     public partial class BowlingDetailsPage : LoyaltyApp.Content.Base.LoyaltyGeneralContentPage {
+
+        /// <summary>
+        /// Names the players of one lane; saveAction gets the lane and its named players after a
+        /// successful save.
+        /// </summary>
+        public BowlingDetailsPage(PlayerConfigModel playerConfig, Action<BowlingLaneModel, List<PlayerModel>> saveAction) {
+            InitializeComponent();
+            this.BindingContext = new BowlingDetailsViewModel(playerConfig, saveAction);
+        }
 
         /// <summary>
         /// Builds the page in code: a header, the player list and a save button.
@@ -164,6 +176,37 @@ namespace LoyaltyApp.Content.Booking {
                 return value;
             }
             return Application.Current.Resources[key];
+        }
+
+        private class PlayerItemTemplate {
+            internal BowlingDetailsPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() {
+                return root.LoadDataTemplate();
+            }
+        }
+
+        /// <summary>
+        /// The footer's "+" adds an empty player row; it is hidden once the lane is full.
+        /// </summary>
+        private class PlayerFooterTemplate {
+            internal BowlingDetailsPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() {
+                var addPlayerLabel = new Label {
+                    Text = "+",
+                    TextColor = (Color)root.LookupStaticResource("DarkMint"),
+                    FontSize = 30,
+                    HorizontalOptions = LayoutOptions.Center
+                };
+                addPlayerLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAddPlayerEnable"));
+                var addPlayerTap = new TapGestureRecognizer();
+                addPlayerTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("AddPlayerCommand"));
+                addPlayerLabel.GestureRecognizers.Add(addPlayerTap);
+                return addPlayerLabel;
+            }
         }
     }
 }

@@ -2,7 +2,6 @@ using LoyaltyApp.Content.Base;
 using LoyaltyApp.Localization;
 using TinyIoC;
 using Xamarin.Forms;
-using Xamarin.Forms.External;
 using Xamarin.Forms.Xaml;
 
 namespace LoyaltyApp.Content.Booking

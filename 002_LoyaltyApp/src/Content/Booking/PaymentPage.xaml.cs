@@ -2,7 +2,6 @@ using LoyaltyApp.Content.Base;
 using LoyaltyApp.Localization;
 using TinyIoC;
 using Xamarin.Forms;
-using Xamarin.Forms.External;
 using Xamarin.Forms.Xaml;
 
 namespace LoyaltyApp.Content.Booking
@@ -36,7 +35,7 @@ namespace LoyaltyApp.Content.Booking
         /// Passes each URL the WebView is about to load so the view model can act on the reject and
         /// accept redirects.
         /// </summary>
-        private async void WebView_Navigating(object sender, WebNavigatedEventArgs e)
+        private async void WebView_Navigating(object sender, WebNavigatingEventArgs e)
         {
             await ViewModel.NavigatingAsync(e.Url);
         }

@@ -1,5 +1,6 @@
 using MelreVio.App.Content.ViewModels;
 using LoyaltyApp.IOC;
+using MelreVio.App.Core.Helpers;
 using LoyaltyApp.Content.Main;
 using LoyaltyApp.Infrastructure.Helpers;
 using LoyaltyApp.Infrastructure.Services.Booking;
@@ -82,7 +83,7 @@ namespace LoyaltyApp.Content.Booking
                     // Check-in is sent with the payment only in the pre-check-in flow and only
                     // while the reservation is not yet checked in.
                     var requireCheckin = _SessionData.AppData.LoyaltyCheckinFlow ==
-                        LoyaltyCheckinFlowEnum.PreCheckin && !_Reservation.IsCheckedIn;
+                        Infrastructure.Session.LoyaltyCheckinFlow.CheckinAfterPayment && !_Reservation.IsCheckedIn;
                     WorkStart(ResourceStrings.LoadingPage_Loading);
                     var result = await TinyIoCContainer.Current.Resolve<IReservationsService>()
                         .ReservationPayment(_Reservation.Id, paymentId, requireCheckin);

@@ -2,7 +2,6 @@ using LoyaltyApp.Infrastructure.Services;
 using LoyaltyApp.Infrastructure.Services.Booking;
 using LoyaltyApp.Infrastructure.Session;
 using LoyaltyApp.IOC;
-using MelreVio.App.Content.Resources.Styles;
 using LoyaltyApp.Localization;
 using Newtonsoft.Json;
 using System;

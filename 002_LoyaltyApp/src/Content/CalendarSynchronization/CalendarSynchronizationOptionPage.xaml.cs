@@ -1,6 +1,4 @@
 using MelreVio.App.Content.ContentPages;
-using MelreVio.App.Content.Interface;
-using LoyaltyApp.Content.Interface;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using Acr.UserDialogs;
 using LoyaltyApp.Infrastructure.Services.Commercial;
 using LoyaltyApp.Localization;
 using System;

@@ -5,19 +5,13 @@ namespace LoyaltyApp.Content.Contacts
     using MelreVio.App.Content;
     using MelreVio.App.Content.ContentPages;
     using MelreVio.App.Content.Controls;
-    using MelreVio.App.Core.Managers;
-    using MelreVio.App.Core.Services;
 
     using LoyaltyApp.Content.Base.Controls;
     using LoyaltyApp.Localization;
-    using LoyaltyApp.UserContext.Services;
 
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using static MelreVio.App.Content.Controls.SnackBarFeedback;
-    using static LoyaltyApp.Content.Base.Notification.SimpleNotificationResolverExtension;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsPage : BaseContentPage
     {
         private static readonly Color HeaderTextColor = Color.FromHex("#1B1F38");
@@ -132,10 +126,9 @@ namespace LoyaltyApp.Content.Contacts
         /// </summary>
         private void InitializeComponent()
         {
-            Page = this;
             BackgroundColor = Color.White;
-            SetBinding(BaseContentPage.BusyMessageProperty, "Message");
-            SetBinding(Page.IsBusyProperty, "IsBusy");
+            this.SetBinding(BusyMessageProperty, "Message");
+            this.SetBinding(IsBusyProperty, "IsBusy");
 
             var mainGrid = new Grid { ColumnSpacing = 0, RowSpacing = 0 };
             mainGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });

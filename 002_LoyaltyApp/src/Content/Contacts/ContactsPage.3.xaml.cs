@@ -5,9 +5,20 @@ using LoyaltyApp.Content.Base.Controls;
 namespace LoyaltyApp.Content.Contacts {
 	public partial class ContactsPage : global::MelreVio.App.Content.ContentPages.BaseContentPage {
 		
-		private void __InitComponentRuntime () {
-			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml (this, typeof(global::LoyaltyApp.Content.Contacts.ContactsPage));
-			Page = this.FindByName<global::MelreVio.App.Content.ContentPages.BaseContentPage> ("Page");
+		private class OpeningHoursTemplate {
+			internal ContactsPage root;
+
+			internal object LoadDataTemplate () {
+				return root.CreateOpeningHoursTemplate ().CreateContent ();
+			}
+		}
+
+		private class UsefulLinksTemplate {
+			internal ContactsPage root;
+
+			internal object LoadDataTemplate () {
+				return root.CreateUsefulLinkItemTemplate ().CreateContent ();
+			}
 		}
 
 		private DataTemplate CreateOpeningHoursTemplate () {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using MelreVio.App.Content;
 using MelreVio.App.Content.ContentPages;
-using MelreVio.App.Content.Resources;
 using MelreVio.App.Content.ViewModels;
 using LoyaltyApp.Infrastructure.Helpers;
 using LoyaltyApp.Infrastructure.Services.LoyaltyAppSetup;
@@ -15,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LoyaltyApp.Content.Contacts
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsPage : BaseContentPage
     {
         private DataTemplate CreateUsefulLinkItemTemplate()

@@ -7,6 +7,7 @@ using LoyaltyApp.Infrastructure.Services.LoyaltyAppSetup;
 using LoyaltyApp.Infrastructure.Session;
 using System;
 using LoyaltyApp.Infrastructure.Helpers;
+using MelreVio.App.Core.Helpers;
 using MelreVio.App.Content.ViewModels;
 using LoyaltyApp.Localization;
 

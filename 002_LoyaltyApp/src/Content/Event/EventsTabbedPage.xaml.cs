@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LoyaltyApp.Content.Action;
 using LoyaltyApp.Content.Event;
 using LoyaltyApp.Infrastructure.PushNotifications;
-using LoyaltyApp.Infrastructure.Services.Action;
 using LoyaltyApp.Infrastructure.Session;
 using TinyIoC;
 using Xamarin.Forms;
@@ -273,7 +271,7 @@ namespace LoyaltyApp.Content.Event
             // nothing.
             if (!string.IsNullOrEmpty(url) && url.IsWebUrl())
             {
-                DependencyService.Get<IOpenUrlService>().Open(url);
+                TinyIoCContainer.Current.Resolve<IOpenUrlService>().Open(url);
             }
         }
     }

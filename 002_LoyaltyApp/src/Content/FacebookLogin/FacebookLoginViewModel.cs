@@ -1,15 +1,13 @@
 using LoyaltyApp.Content.Base;
 using LoyaltyApp.Content.CreateManualLogin;
-using LoyaltyApp.Content.LocationServices;
 using LoyaltyApp.Content.ManualLogin;
 using LoyaltyApp.Content.MobileVerification;
-using LoyaltyApp.Extensions;
-using LoyaltyApp.Infrastructure.Location;
 using LoyaltyApp.Infrastructure.Services;
 using LoyaltyApp.Infrastructure.Services.Account;
 using LoyaltyApp.Infrastructure.Services.LoyaltyUserApp;
 using LoyaltyApp.Infrastructure.Services.Models;
 using LoyaltyApp.Infrastructure.Session;
+using LoyaltyApp.Infrastructure.Validations;
 using LoyaltyApp.IOC;
 using LoyaltyApp.Localization;
 using System;
@@ -165,7 +163,7 @@ namespace LoyaltyApp.Content.FacebookLogin
         }
         private async Task<FacebookProfile> GetFacebookProfileAsync(string accessToken)
         {
-            string requestUrl = $"https://graph.facebook.com/v6.0/me/?fields=name,location,birthday,email,first_name,last_name,gender&access_token=" + accessToken;
+            string requestUrl = (Environment.GetEnvironmentVariable("LOYALTYAPP_FACEBOOK_GRAPH_URL") ?? "https://graph.facebook.com/") + "v6.0/me/?fields=name,location,birthday,email,first_name,last_name,gender&access_token=" + accessToken;
 
             HttpClient hc = new HttpClient();
             try

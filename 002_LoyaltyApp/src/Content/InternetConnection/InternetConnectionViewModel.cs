@@ -43,7 +43,7 @@ namespace LoyaltyApp.Content.InternetConnection
 
             _State = ExchangeSetup.GetNetworkAndServerState();
 
-            if (_State == ServerState.Ok)
+            if (_State == ServerState.OK)
             {
                 if (Application.Current.MainPage is InternetConnectionPage)
                 {

@@ -1,8 +1,4 @@
-using LoyaltyApp.Content.Main.TabbedPages.Menu;
-using LoyaltyApp.Content.Static;
-using LoyaltyApp.Infrastructure.Models;
 using LoyaltyApp.Infrastructure.Session;
-using LoyaltyApp.Infrastructure.Static;
 using LoyaltyApp.Localization;
 using System;
 using System.Linq;
@@ -11,8 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using MelreVio.App.Content.ViewModels;
-using LoyaltyApp.Content.Base.Infrastructure;
-using LoyaltyApp.SharedComponents.Content.CategoryList.ViewModels;
 using System.Collections.ObjectModel;
 
 namespace LoyaltyApp.Content.Main

@@ -1,5 +1,3 @@
-using LoyaltyApp.Content.Common.Extensions;
-
 namespace LoyaltyApp.Content.Main
 {
 	/// <summary>

@@ -88,7 +88,7 @@ namespace LoyaltyApp.Content.ManualLogin
 
 			// The popup appears only when online; an offline failure shows nothing here, since the
 			// account check below needs the server.
-			if (!result.Success && ExchangeSetup.GetNetworkAndServerState() == Infrastructure.Helpers.NetworkAndServerState.IsOnline)
+			if (!result.Success && ExchangeSetup.GetNetworkAndServerState() == ServerState.OK)
 			{
                 var service = TinyIoC.TinyIoCContainer.Current.Resolve<ILoyaltyUserAppService>();
                 var checkResult = await service.IsSetupDataInUse(_SessionData.AppData.SolutionId, null, emailOrPhone);

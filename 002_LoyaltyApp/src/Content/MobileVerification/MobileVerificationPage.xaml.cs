@@ -1,4 +1,3 @@
-using LoyaltyApp.Infrastructure.PageProvider;
 using LoyaltyApp.Infrastructure.Session;
 using System;
 using Xamarin.Forms;

@@ -94,7 +94,7 @@ namespace LoyaltyApp.Content.MobileVerification
             }
             else
             {
-                if (_MobileVerificationPageType == MobileVerificationPageType.Verification)
+                if (_MobileVerificationPageType == MobileVerificationPageType.Add)
                 {
                     Title = ResourceStrings.MobileVerification_MobileVerification;
                     Header = ResourceStrings.MobileVerification_PleaseEnterNewPhoneNumber;
@@ -190,7 +190,7 @@ namespace LoyaltyApp.Content.MobileVerification
 
         private async Task CreateOrUpdateUser()
         {
-            if (_MobileVerificationPageType == MobileVerificationPageType.Verification)
+            if (_MobileVerificationPageType == MobileVerificationPageType.Add)
             {
                 _SessionData.Account.CurrentUser.PhoneNumber = GetPhoneNumber();
                 ExecuteResult result = await _SessionData.Account.CreateUserAndSignIn();

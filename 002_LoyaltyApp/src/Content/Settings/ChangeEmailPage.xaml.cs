@@ -2,6 +2,7 @@ using MelreVio.App.Content.Controls;
 using LoyaltyApp.Content.Base;
 using LoyaltyApp.Content.Base.Controls;
 using LoyaltyApp.Infrastructure.Session;
+using LoyaltyApp.Infrastructure.Validations;
 using LoyaltyApp.Localization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,5 @@
 using MelreVio.App.Content;
 using LoyaltyApp.Content.Base.Controls;
-using LoyaltyApp.Content.Orders;
-using LoyaltyApp.Infrastructure.Extensions;
 using LoyaltyApp.Infrastructure.Services.LoyaltyUserApp;
 using LoyaltyApp.Infrastructure.Session;
 using LoyaltyApp.Localization;

@@ -1,7 +1,5 @@
 using System.IO;
 using Android.Graphics;
-using Java.Math;
-using LoyaltyApp.Content.Managers.CoreManagers.Barcodes;
 using LoyaltyApp.Droid.Barcodes;
 using LoyaltyApp.Infrastructure.Barcodes;
 using ZXing;
@@ -24,7 +22,7 @@ namespace LoyaltyApp.Droid.Barcodes
         /// </summary>
         /// <returns>The barcode.</returns>
         /// <param name="text">Text.</param>
-        public Stream GenerateBarcode(string text, int width, int height, int margin)
+        public Stream GenerateBarcode(string text, int width, int height, int margin = 0)
         {
             var writer = new BarcodeWriter();
 

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(CustomDatePicker), typeof(LoyaltyApp.Droid.Renderers.CustomDatePickerRenderer))]
 namespace LoyaltyApp.Droid.Renderers
 {
 	/// <summary>

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(LoyaltyApp.Droid.Renderers.CustomEntryRenderer))]
 namespace LoyaltyApp.Droid.Renderers
 {
 	/// <summary>

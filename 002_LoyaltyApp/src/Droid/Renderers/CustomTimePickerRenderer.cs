@@ -5,6 +5,7 @@ using Android.App;
 using LoyaltyApp.Content.Base.Controls;
 using AView = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(TimePicker), typeof(LoyaltyApp.Droid.Renderers.CustomTimePickerRenderer))]
 namespace LoyaltyApp.Droid.Renderers
 {
     /// <summary>

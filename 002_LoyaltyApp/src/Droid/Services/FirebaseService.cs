@@ -114,9 +114,9 @@ namespace LoyaltyApp.Droid.Services
                 //  Set the Device Guid for the App
                 App.DeviceGuid = token.ToGuid();
 
-                //  Notify the resolved AccountSession that the device guid has been received
-                if (TinyIoCContainer.Current.CanResolve<AccountSession>())
-                    TinyIoCContainer.Current.Resolve<AccountSession>()?.NewDeviceGuidReceived();
+                //  Notify the session's AccountSession that the device guid has been received
+                if (TinyIoCContainer.Current.CanResolve<ISessionData>())
+                    TinyIoCContainer.Current.Resolve<ISessionData>().Account?.NewDeviceGuidReceived();
 
                
                 // The "default" tag lets the hub reach every device, and the guid tag lets it

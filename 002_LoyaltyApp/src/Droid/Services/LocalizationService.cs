@@ -1,6 +1,5 @@
 using MelreVio.App.Core.Localization;
 using Java.Util;
-using LoyaltyApp.Infrastructure.Localization;
 using LoyaltyApp.Localization;
 using System;
 using System.Globalization;

@@ -1,6 +1,7 @@
 using LoyaltyApp.Infrastructure.Services.DependencyService.OpenUrl;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(LoyaltyApp.Droid.Services.OpenUrlService))]
 namespace LoyaltyApp.Droid.Services
 {
     public class OpenUrlService : IOpenUrlService

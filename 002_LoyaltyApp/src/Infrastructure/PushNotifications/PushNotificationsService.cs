@@ -18,9 +18,9 @@ namespace LoyaltyApp.Infrastructure.PushNotifications
         private readonly IPushNotificationMessageFactory _PushNotificationMessageFactory;
         private readonly List<IPushNotificationHandler> _Handlers = new List<IPushNotificationHandler>();
 
-        public PushNotificationsService()
+        public PushNotificationsService(IPushNotificationMessageFactory pushNotificationMessageFactory)
         {
-            _PushNotificationMessageFactory = DependencyService.Get<IPushNotificationMessageFactory>();
+            _PushNotificationMessageFactory = pushNotificationMessageFactory;
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications
                     var message = _PushNotificationMessageFactory.BuildMessage(notificationType, notification);
                     // The returned task is not awaited, so exceptions thrown inside the handler
                     // after it starts running are not caught here.
-                    handler.Process(message, openedFromBackground ? PushNotificationAction.Background : PushNotificationAction.Foreground);
+                    handler.Process(message, openedFromBackground ? PushNotificationAction.Opened : PushNotificationAction.Received);
                 }                
             }
             catch (Exception ex)

@@ -191,7 +191,7 @@ namespace LoyaltyApp.Infrastructure.Services
             bool ok = false;
             ServerState state = ExchangeSetup.GetNetworkAndServerState();
 
-            if (state != ServerState.Ok)
+            if (state != ServerState.OK)
             {
                 // Navigation must run on the UI thread. The request path does not wait for it and
                 // returns false at once.

@@ -143,11 +143,11 @@ namespace LoyaltyApp.Infrastructure.Session
                         var analyticsService = TinyIoCContainer.Current.Resolve<IAnalyticsService>();
                         if (CurrentUserAuthentication.LoginType == LoginSetupType.Facebook)
                         {
-                            analyticsService?.LogEvent("Facebook Registration Completed", "Login");
+                            analyticsService?.LogEvent("Facebook Registration Completed", "Login", "", "");
                         }
-                        else if (CurrentUserAuthentication.LoginType == LoginSetupType.UsernameOrPassword)
+                        else if (CurrentUserAuthentication.LoginType == LoginSetupType.Manual)
                         {
-                            analyticsService?.LogEvent("Manual Login Registration Completed", "Login");
+                            analyticsService?.LogEvent("Manual Login Registration Completed", "Login", "", "");
                         }
 
                         // The saved member's token and Guid replace the earlier authentication,
@@ -212,7 +212,7 @@ namespace LoyaltyApp.Infrastructure.Session
             result.Success = false;
             ExchangeResult<ApiResult<LoyaltyUserSessionModel>> response;
 
-            if (loginType == LoginSetupType.UsernameOrPassword)
+            if (loginType == LoginSetupType.Manual)
             {
                 response =
                     await TinyIoCContainer.Current.Resolve<IAccountService>().ManualLogin(_SolutionId, emailOrPhone, password);
@@ -282,7 +282,7 @@ namespace LoyaltyApp.Infrastructure.Session
 
                 // Only username/password logins use the email as their identifier. Social logins
                 // keep theirs unchanged.
-                if (CurrentUserAuthentication.LoginType == LoginSetupType.UsernameOrPassword)
+                if (CurrentUserAuthentication.LoginType == LoginSetupType.Manual)
                 {
                     CurrentUserAuthentication.SetupIdentifier = model.Email;
                     refreshSession = true;
@@ -290,7 +290,7 @@ namespace LoyaltyApp.Infrastructure.Session
                   
             }
             
-            if (model.IsPasswordChanged && CurrentUserAuthentication.LoginType == LoginSetupType.UsernameOrPassword)
+            if (model.IsPasswordChanged && CurrentUserAuthentication.LoginType == LoginSetupType.Manual)
             {
                 // For password logins the password is stored as the AuthToken.
                 CurrentUserAuthentication.AuthToken = model.Password;

@@ -39,7 +39,7 @@ namespace LoyaltyApp.Infrastructure.Session
             await AppData.Initialize(state);
 
             // Account and department data are loaded only against the live server.
-            if (state == ServerState.Live)
+            if (state == ServerState.OK)
             {
                 await Account.Initialize(AppData.SolutionId);
                 await Department.Initialize(AppData.SolutionId, AppData.GACustomDimensions);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Org.Json;
 
 namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
 {

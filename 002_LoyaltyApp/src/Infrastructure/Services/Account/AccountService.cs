@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using MelreVio.App.Core.Account;
 using MelreVio.App.Core.Exchange;
 using LoyaltyApp.Infrastructure.Services.LoyaltyUserApp;
 using LoyaltyApp.Infrastructure.Services.Models;
@@ -51,7 +50,7 @@ namespace LoyaltyApp.Infrastructure.Services.Account
 
             // The 10-second timeout applies only to sign-in. The other calls use the exchange
             // service's default.
-            var responseExchange = await _ExchangeService.Post<SignInResponse>($"{GetBaseResourceV2()}/SignIn", requestModel, timeout: TimeSpan.FromSeconds(10));
+            var responseExchange = await _ExchangeService.Post<SignInResponse>($"{GetBaseResourceV2()}/SignIn", requestModel, timeoutOverride: TimeSpan.FromSeconds(10));
             return HandleSignInResult(responseExchange);
         }
         public async Task<bool> SignOut(int solutionId)

@@ -42,8 +42,8 @@ namespace LoyaltyApp.Infrastructure.Services.Booking
             // The cache key contains the user Guid, so each member gets a separate cache entry.
             // resultMethod is passed through to the cache service.
             await _CacheService.GetCacheThenServiceValue(cacheKey: $"ReservationsService|GetReservations|{loyaltyUserGuid}",
-                getServiceValueMethod: async () => { return await GetReservationsAsync(loyaltyUserGuid); },
-                resultMethod: resultMethod);
+                serviceMethodCall: async () => { return await GetReservationsAsync(loyaltyUserGuid); },
+                postResultMethod: resultMethod);
         }
 
         public async Task<ExchangeResult<LoyaltyReservationsResponse>> GetReservationsAsync(Guid loyaltyUserGuid)

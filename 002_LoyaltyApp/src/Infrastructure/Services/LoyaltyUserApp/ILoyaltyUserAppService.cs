@@ -23,7 +23,7 @@ namespace LoyaltyApp.Infrastructure.Services.LoyaltyUserApp
         /// Checks whether an email or phone number is already taken; the member guid is nullable so
         /// a new registration can check before any member exists.
         /// </summary>
-        Task<ExchangeResult<Boolean>> IsSetupDataInUse(int solutionId, Guid? loyaltyUserGuid, string email, string phoneNumber);
+        Task<ExchangeResult<Boolean>> IsSetupDataInUse(int solutionId, Guid? loyaltyUserGuid = null, string email = null, string phoneNumber = null);
     }
 
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using MelreVio.App.Core.Authentication;
 using MelreVio.App.Core.Exchange;
-using LoyaltyApp.Content.UiModels;
 using LoyaltyApp.Infrastructure.Services.Models;
 using Newtonsoft.Json;
 
@@ -64,7 +62,7 @@ namespace LoyaltyApp.Infrastructure.Services.LoyaltyUserApp
             return await _ExchangeService.PostAsParams<ExecuteResult>(GetBaseResource() + "/PhoneNumberValid", new { solutionId = solutionId, phoneNumber = phoneNumber });
         }
 
-        public async Task<ExchangeResult<bool>> IsSetupDataInUse(int solutionId, Guid? loyaltyUserGuid, string email, string phoneNumber)
+        public async Task<ExchangeResult<bool>> IsSetupDataInUse(int solutionId, Guid? loyaltyUserGuid = null, string email = null, string phoneNumber = null)
         {
             // On failure Content is default(bool), which is false. Callers cannot tell "not in
             // use" apart from a failed request without checking Response.
