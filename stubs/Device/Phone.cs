@@ -424,7 +424,7 @@ namespace Device
 
             void View(Element element)
             {
-                if (element is VisualElement visual && !visual.IsVisible)
+                if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
                     return;
                 var tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 var tappable = tap?.Count > 0 && ((View)element).IsEnabled;

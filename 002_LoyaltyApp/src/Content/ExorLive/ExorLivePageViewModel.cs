@@ -31,9 +31,9 @@ namespace LoyaltyApp.Content.ExorLive
 
             var tokenAccessResult = await _SessionData.AppData.ExorLiveModel?.GetAccessToken();
 
-            if (!tokenAccessResult.Success)
+            if (tokenAccessResult?.Success != true)
             {
-                ShowErrorToast(string.Format(ResourceStrings.ExorLivePageViewModel_ServerErrorFormat, tokenAccessResult.Message));
+                ShowErrorToast(string.Format(ResourceStrings.ExorLivePageViewModel_ServerErrorFormat, tokenAccessResult?.Message));
                 if (IsBusy)
                     WorkEnded();
 

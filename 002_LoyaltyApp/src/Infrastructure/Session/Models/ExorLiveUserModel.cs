@@ -27,7 +27,7 @@ namespace LoyaltyApp.Infrastructure.Session.Models
 
                 // Only a successful result starts the 30-minute window; a failed result is still
                 // kept and returned.
-                if (exchangeResult.Content.Success)
+                if (exchangeResult.Content?.Success == true)
                 {
                     _AccessTokenTime = DateTime.Now;
                 }
