@@ -424,7 +424,7 @@ namespace Device
 
             void View(Element element)
             {
-                if (element is VisualElement visual && !visual.IsVisible)
+                if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
                     return;
                 var tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 var tappable = tap?.Count > 0 && ((View)element).IsEnabled;
@@ -437,6 +437,9 @@ namespace Device
                             Line(label, "[tap] " + text, tapped);
                         else if (!string.IsNullOrEmpty(text))
                             Line(label, text);
+                        // A span with a tap gesture (a link inside the text) is its own tappable line.
+                        foreach (var span in label.FormattedText?.Spans.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()).ToList() ?? new List<Span>())
+                            Line(span, "  [tap] " + span.Text, () => span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(t => t.SendTapped(label)));
                         return;
                     case Button button:
                         Line(button, "[button] " + button.Text + (button.IsEnabled ? "" : " (disabled)"), button.IsEnabled ? () => ((IButtonController)button).SendClicked() : (Action)null);
