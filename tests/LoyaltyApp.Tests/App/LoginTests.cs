@@ -72,6 +72,15 @@ namespace LoyaltyApp.Tests.App
 			Assert.DoesNotContain(signedIn ? "Log in" : "Settings", phone.Screen());
 		}
 
+		/// <summary>
+		/// Saves the department as the department choice does.
+		/// </summary>
+		static void SaveDepartment(Phone phone, string guid) => phone.OnMain(() =>
+		{
+			Application.Current.Properties["LoyaltyAppDepartment"] = guid;
+			return Application.Current.SavePropertiesAsync();
+		}).Wait();
+
 		static void EditStore(Action<Store> edit)
 		{
 			lock (AppHarness.Api.Store)
@@ -92,13 +101,18 @@ namespace LoyaltyApp.Tests.App
 				Pass(phone);
 				SeeSignedIn(phone);
 
+				// The saved department comes back after a restart; one no longer listed falls back to the first.
+				SaveDepartment(phone, "b7c1e2a4-1d2e-4f3a-9b8c-0a1b2c3d4e02");
 				phone = Start(phone.DataDir);
 				SeeSignedIn(phone);
+				phone.See("Welta Bowling Malmö");
 
 				// A refresh token the server no longer knows: the cookies go and the guest menu shows.
 				EditStore(s => s.Sessions.RemoveAll(x => x.User == s.ByEmail("anna@example.com").Guid));
+				SaveDepartment(phone, Guid.NewGuid().ToString());
 				phone = Start(phone.DataDir);
 				SeeSignedIn(phone, false);
+				phone.See("Welta Bowling Copenhagen");
 			}
 			finally
 			{
