@@ -55,6 +55,10 @@ namespace LoyaltyApp.Tests.Rules
 		}
 	}
 
+	/// <summary>
+	/// Token handling in TokenExchangeService, JSON repair and empty results in WeltaRioExchangeService,
+	/// and CacheService's three read strategies.
+	/// </summary>
 	public class ExchangeTests : WiredTests
 	{
 		public class Item
