@@ -59,7 +59,9 @@ namespace WeltaRioApi
 
 		static IResult Login(HttpContext c, Store s, Member m, int loginType, bool temporary)
 		{
-			SetTokenCookies(c, s.NewSession(m, loginType));
+			var session = s.NewSession(m, loginType);
+			session.Locale = c.Request.Headers["locale"];
+			SetTokenCookies(c, session);
 			s.Log($"{m.Email} signed in" + (temporary ? " with a temporary password" : ""));
 			return J(new { Result = new { LoyaltyUserGuid = m.Guid, LoyaltyUserToken = m.Token, IsTokenTemporary = temporary }, Message = (string)null, ContainErrors = false });
 		}

@@ -155,6 +155,8 @@ namespace WeltaRioApi
 		public DateTime AccessExpires, RefreshExpires;
 		public Guid User;
 		public int LoginType;
+		/// <summary>The locale header the member signed in with.</summary>
+		public string Locale;
 	}
 
 	public class Device

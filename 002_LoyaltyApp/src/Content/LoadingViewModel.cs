@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using MelreVio.App.Content.ViewModels;
+using MelreVio.App.Core.Localization;
 using LoyaltyApp.Content.InternetConnection;
 using LoyaltyApp.Content.Main;
 using LoyaltyApp.Infrastructure.Analytics;
@@ -34,13 +35,14 @@ namespace LoyaltyApp.Content
 
 			WorkStart(ResourceStrings.LoadingPage_ConfiguringAnalytics);
 			var serverState = ExchangeSetup.GetNetworkAndServerState();
-			TinyIoCContainer.Current.Resolve<IAnalyticsService>().Initialize();
 
 			if (serverState == ServerState.OK)
 			{
 				WorkStart(ResourceStrings.LoadingPage_GettingApplicationInformation);
 				var sessionData = TinyIoCContainer.Current.Resolve<ISessionData>();
 				await sessionData.Initialize(serverState);
+				// The tracking id comes with the setup.
+				TinyIoCContainer.Current.Resolve<IAnalyticsService>().Initialize();
 
 				WorkStart(ResourceStrings.LoadingPage_GettingYourPersonalData);
 				var userFromSessionExists = sessionData.Account.IsUserStoredInSession;
@@ -78,6 +80,8 @@ namespace LoyaltyApp.Content
 				// scanned.
 				var assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.StartsWith("LoyaltyApp.", StringComparison.Ordinal) || a.FullName.StartsWith("MelreVio.", StringComparison.Ordinal));
 				TinyIoCContainer.Current.AutoRegister(assemblies);
+				// The error service's English-only provider must not give the app's locale header.
+				TinyIoCContainer.Current.Register((ICurrentLocaleProvider)TinyIoCContainer.Current.Resolve<ILocalizationService>());
 
 				TinyIoCContainer.Current.Resolve<IPushNotificationsService>().Configure(PushNotificationsServiceConfiguration.Default);
 			});
