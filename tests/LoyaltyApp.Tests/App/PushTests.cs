@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Threading;
 using Device;
 using LoyaltyApp.Infrastructure.Helpers;
@@ -24,8 +23,7 @@ namespace LoyaltyApp.Tests.App
 	/// </summary>
 	public class PushTests
 	{
-		static string Push(int type, string title, string guid = null) =>
-			$"{{\"title\":\"{title}\",\"message\":\"Tap to see\",\"notificationmessagetypeid\":\"{type}\"" + (guid == null ? "}" : $",\"Guid\":\"{guid}\"}}");
+		static string Push(int type, string guid) => $"{{\"title\":\"Type {type}\",\"message\":\"Tap to see\",\"notificationmessagetypeid\":\"{type}\",\"Guid\":\"{guid}\"}}";
 
 		static void Licence(Phone phone)
 		{
@@ -64,7 +62,7 @@ namespace LoyaltyApp.Tests.App
 			phone.See("Bowling tonight");
 			foreach (var (type, guid, page) in Items)
 			{
-				phone.Push(Push(type, "Type " + type, guid));
+				phone.Push(Push(type, guid));
 				phone.See("Type " + type);
 				phone.Tap("Open");
 				phone.See(page);
@@ -83,7 +81,7 @@ namespace LoyaltyApp.Tests.App
 			foreach (var (type, guid, page) in Items)
 			{
 				phone.See("(home screen");
-				phone.Push(Push(type, "Type " + type, guid));
+				phone.Push(Push(type, guid));
 				phone.See("tray: Type " + type);
 				phone.Open();
 				phone.See(page, 30);
@@ -132,18 +130,12 @@ namespace LoyaltyApp.Tests.App
 		}
 
 		/// <summary>
-		/// With a tracking id in the setup, screen views, the registration event, the user id and
-		/// the department dimension reach the log (jobs 40, 44).
+		/// With the seed's tracking id, screen views, the registration event, the user id and the
+		/// department dimension reach the log (jobs 40, 44).
 		/// </summary>
 		[Fact]
 		public void AnalyticsLogsWithATrackingId()
 		{
-			var setup = AppHarness.Api.Store.Setup;
-			lock (AppHarness.Api.Store)
-			{
-				setup["GATrackingId"] = "UA-1234-1";
-				setup["GACustomDimensions"] = new JsonObject { ["Department"] = 1 };
-			}
 			var restore = Capture(out var log);
 			try
 			{
@@ -154,19 +146,13 @@ namespace LoyaltyApp.Tests.App
 					phone.Back();
 					Licence(phone);
 				});
-				var hits = log.ToString();
-				foreach (var hit in new[] { "&cd=Login screen", "&ea=Manual Login Registration Started", "&uid=4a9e3c1b-7d2f-4e8a-b5c6-000000000001", "&cd1=Welta Bowling Copenhagen" })
-					Assert.Contains(hit, hits);
 			}
 			finally
 			{
 				restore();
-				lock (AppHarness.Api.Store)
-				{
-					setup["GATrackingId"] = null;
-					setup["GACustomDimensions"] = new JsonObject();
-				}
 			}
+			foreach (var hit in new[] { "&cd=Login screen", "&ea=Manual Login Registration Started", "&uid=4a9e3c1b-7d2f-4e8a-b5c6-000000000001", "&cd1=Welta Bowling Copenhagen" })
+				Assert.Contains(hit, log.ToString());
 		}
 
 		/// <summary>
