@@ -251,6 +251,8 @@ namespace Device
             if (Activity._Top != null && PopupNavigation.Instance.PopupStack.Count > 0)
                 Application.Current.MainPage.Navigation.PopAllPopupAsync(false);
             Activity._Top = null;
+            // A new process starts without the last one's pending start-up action (a tapped notification).
+            _App.GetType("LoyaltyApp.App").GetProperty("AfterInitialiazaitionAction").SetValue(null, null);
             _Messaging = null;
             _Shown = new List<Page>();
         });
