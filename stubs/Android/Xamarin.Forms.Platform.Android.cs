@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android: FormsAppCompatActivity and Forms.Init, which installs
 // the phone's platform services (main-thread dispatch on the main looper, timers, OpenUri, named
-// sizes, Application.Properties kept in a file, system resources). Nothing is rendered: the device
+// sizes, Application.Properties kept in a file, system resources, action sheets). Nothing is rendered: the device
 // prints the pages.
 using System;
 using System.Collections.Generic;
@@ -65,12 +65,29 @@ namespace Xamarin.Forms
         /// </summary>
         internal static Uri LastOpenedUri;
 
+        /// <summary>
+        /// The open action sheet (Android's list dialog), for the device to show; null when none.
+        /// </summary>
+        internal static ActionSheetArguments Sheet;
+
         public static void Init(Context activity, Bundle bundle)
         {
             Device.PlatformServices = new PlatformServices();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<SystemResourcesProvider>();
             DependencyService.Register<Deserializer>();
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(typeof(Forms), Page.ActionSheetSignalName);
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(Forms), Page.ActionSheetSignalName, (page, sheet) => Sheet = sheet);
+        }
+
+        /// <summary>
+        /// Closes the action sheet with the tapped button, or null when it is cancelled (back).
+        /// </summary>
+        internal static void CloseSheet(string button)
+        {
+            var sheet = Sheet;
+            Sheet = null;
+            sheet?.SetResult(button);
         }
 
         /// <summary>

@@ -204,7 +204,13 @@ namespace Device
         /// <summary>
         /// Android's back button.
         /// </summary>
-        public void Back() => OnMain(() => Activity._Top?.OnBackPressed());
+        public void Back() => OnMain(() =>
+        {
+            if (Xamarin.Forms.Forms.Sheet != null)
+                Xamarin.Forms.Forms.CloseSheet(null);
+            else
+                Activity._Top?.OnBackPressed();
+        });
 
         /// <summary>
         /// The web view on the screen navigates to url (a link or redirect in the page).
@@ -251,6 +257,7 @@ namespace Device
             if (Activity._Top != null && PopupNavigation.Instance.PopupStack.Count > 0)
                 Application.Current.MainPage.Navigation.PopAllPopupAsync(false);
             Activity._Top = null;
+            Xamarin.Forms.Forms.Sheet = null;
             _Messaging = null;
             _Shown = new List<Page>();
         });
@@ -303,14 +310,17 @@ namespace Device
             else if (Application.Current?.MainPage is Page main)
             {
                 var popups = PopupNavigation.Instance.PopupStack;
+                var sheet = Xamarin.Forms.Forms.Sheet;
                 var page = main.Navigation.ModalStack.LastOrDefault() ?? main;
-                new ScreenWriter(this, text, popups.Count > 0).Page(page, shown);
+                new ScreenWriter(this, text, popups.Count > 0 || sheet != null).Page(page, shown);
                 if (popups.Count > 0)
                 {
                     text.AppendLine("--- popup ---");
                     shown.AddRange(popups.Take(popups.Count - 1));
-                    new ScreenWriter(this, text, false).Page(popups[popups.Count - 1], shown);
+                    new ScreenWriter(this, text, sheet != null).Page(popups[popups.Count - 1], shown);
                 }
+                if (sheet != null)
+                    new ScreenWriter(this, text, false).Sheet(sheet);
             }
             if (Xamarin.Forms.Forms.LastOpenedUri != null)
                 text.AppendLine("opened: " + Xamarin.Forms.Forms.LastOpenedUri);
@@ -328,7 +338,11 @@ namespace Device
                     page.SendDisappearing();
                 _Shown = shown;
                 foreach (var page in shown)
+                {
+                    // A renderer draws the page: the platform is enabled on it (its pending action sheets show).
+                    page.IsPlatformEnabled = true;
                     page.SendAppearing();
+                }
             }
             foreach (var webView in _WebViews)
                 if (webView.Source is UrlWebViewSource source && !(_WebPages.TryGetValue(webView, out var loaded) && loaded[0] == source.Url))
@@ -408,6 +422,17 @@ namespace Device
                     _Text.AppendLine("(behind the popup)");
                 else
                     Children(page);
+            }
+
+            /// <summary>
+            /// An action sheet: its title, then its buttons; a tap closes it with that button.
+            /// </summary>
+            public void Sheet(ActionSheetArguments sheet)
+            {
+                _Text.AppendLine("--- action sheet ---");
+                _Text.AppendLine("== " + sheet.Title + " ==");
+                foreach (var button in sheet.Buttons.Append(sheet.Destruction).Append(sheet.Cancel).Where(b => b != null))
+                    Line(new Label(), "[button] " + button, () => Xamarin.Forms.Forms.CloseSheet(button));
             }
 
             void Title(Page page)

@@ -124,7 +124,8 @@ namespace LoyaltyApp.Content.Event
         public List<EventItemViewModel> EventList { get { return _EventList; } set { SetField(ref _EventList, value); } }
         private List<NewsItemViewModel> _NewsList;
         public List<NewsItemViewModel> NewsList { get { return _NewsList; } set { SetField(ref _NewsList, value); } }
-        private int _SelectedEventIndex;
+        // -1 until the carousel reports its index, so its first report (0) selects the first event.
+        private int _SelectedEventIndex = -1;
         public int SelectedEventIndex
         {
             get { return _SelectedEventIndex; }
