@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android: FormsAppCompatActivity and Forms.Init, which installs
 // the phone's platform services (main-thread dispatch on the main looper, timers, OpenUri, named
-// sizes, Application.Properties kept in a file, system resources, action sheets). Nothing is rendered: the device
-// prints the pages.
+// sizes, Application.Properties kept in a file, system resources, action sheets). Nothing is
+// rendered: the device prints the pages.
 using System;
 using System.Collections.Generic;
 using System.IO;

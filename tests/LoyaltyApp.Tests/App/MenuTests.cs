@@ -11,7 +11,6 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Device;
-using LoyaltyApp.Content.Main;
 using LoyaltyApp.Infrastructure.Session;
 using LoyaltyApp.Localization;
 using Xamarin.Forms;
