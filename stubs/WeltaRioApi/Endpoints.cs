@@ -430,11 +430,20 @@ namespace WeltaRioApi
 			{
 				lock (s)
 				{
-					Res(c, s, dept, id, out var fail);
+					var r = Res(c, s, dept, id, out var fail);
 					if (fail != null) return fail;
 					var p = s.Payments.FirstOrDefault(x => x.Key == key && x.ReservationId == id);
 					if (p == null) return J(new { Result = false, Error = "Unknown payment key" }, 400);
 					// Billing stand-in: every payment is answered unpaid; only a test's own call (ApiServer.MarkPaid) marks one paid.
+					if (p.Status == "Paid")
+					{
+						if (checkin == "True" && !r.IsCheckedIn)
+						{
+							r.IsCheckedIn = true;
+							s.Log($"Reservation {id} paid and checked in");
+						}
+						return J(new { Result = true, Error = (string)null });
+					}
 					s.Log($"Payment {key} for reservation {id} (check-in {checkin}) answered unpaid");
 					return J(new { Result = false, Error = "The payment was not completed" }, 402);
 				}
