@@ -93,7 +93,7 @@ namespace LoyaltyApp.Tests.App
 		static void Until(Phone phone, string pattern) =>
 			Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(phone.Screen(), pattern), 20000), "Not on screen: " + pattern + "\n" + phone.Screen());
 
-				/// <summary>
+		/// <summary>
 		/// Reads the QR code of a PNG as the stand-in's Bitmap writes it (RGBA, one IDAT, no filters).
 		/// </summary>
 		static string ReadQr(Stream stream)
