@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Device;
 using LoyaltyApp.Infrastructure.Configuration;
 using WeltaRioApi;
@@ -31,6 +32,8 @@ namespace LoyaltyApp.Tests.App
 		public static Phone Launch(string dataDir = null)
 		{
 			ExchangeSetup.WeltaRioApiURL = Api.Url;
+			// A launch is a new process on a phone: nothing is pending from an earlier one.
+			LoyaltyApp.App.AfterInitialiazaitionAction = null;
 			return Phone.Launch(dataDir ?? Path.Combine(Path.GetTempPath(), "loyaltyapp-" + Guid.NewGuid().ToString("N")));
 		}
 
@@ -43,11 +46,17 @@ namespace LoyaltyApp.Tests.App
 		}
 
 		/// <summary>
-		/// The number of the first screen line holding text.
+		/// The number of the first screen line holding text, once the screen has settled (not busy
+		/// and unchanged for a moment), so that the number still holds when it is used.
 		/// </summary>
 		public static int Line(this Phone phone, string text)
 		{
-			phone.See(text);
+			Assert.True(SpinWait.SpinUntil(() =>
+			{
+				var screen = phone.Screen();
+				Thread.Sleep(200);
+				return screen.Contains(text) && !screen.Contains("[busy]") && screen == phone.Screen();
+			}, 20000), "Not on screen: " + text + "\n" + phone.Screen());
 			return phone.Screen().Split('\n').Select(l => Regex.Match(l, @"^(\d+) (.*)$")).Where(m => m.Success && m.Groups[2].Value.Contains(text))
 				.Select(m => int.Parse(m.Groups[1].Value)).First();
 		}

@@ -36,17 +36,17 @@ namespace LoyaltyApp.Tests.App
 			var phone = AppHarness.Launch();
 			Action licence = () => { phone.See(ResourceStrings.LicenseIsMissing.Substring(3)); phone.Back(); };
 			licence();
-			Press(phone, "[menu]");
-			Press(phone, "Log in");
+			phone.Tap("[menu]");
+			phone.Tap("Log in");
 			licence();
-			Press(phone, "Sign in manually");
+			phone.Tap("Sign in manually");
 			licence();
 			phone.Type(phone.Line("Email or phone") + 1, email);
 			phone.Type(phone.Line("Password") + 1, password);
-			Press(phone, "Sign in");
+			phone.Tap("Sign in");
 			licence();
-			Press(phone, "[menu]");
-			Press(phone, ResourceStrings.MyBookings);
+			phone.Tap("[menu]");
+			phone.Tap(ResourceStrings.MyBookings);
 			phone.See("== " + ResourceStrings.MyBookings);
 			return phone;
 		}
@@ -73,21 +73,6 @@ namespace LoyaltyApp.Tests.App
 			if (paid)
 				Api.MarkPaid(id);
 			return id;
-		}
-
-		/// <summary>
-		/// Taps the first line with the text once the screen has settled (not busy and unchanged for
-		/// a moment), so that the line's number still holds when the tap lands.
-		/// </summary>
-		static void Press(Phone phone, string text)
-		{
-			Assert.True(SpinWait.SpinUntil(() =>
-			{
-				var screen = phone.Screen();
-				Thread.Sleep(200);
-				return screen.Contains(text) && !screen.Contains("[busy]") && screen == phone.Screen();
-			}, 20000), "Not on screen: " + text + "\n" + phone.Screen());
-			phone.Tap(text);
 		}
 
 		static void Until(Phone phone, string pattern) =>
@@ -124,7 +109,7 @@ namespace LoyaltyApp.Tests.App
 		public void CreateBookingThroughTheVenuesWebFlow()
 		{
 			var phone = Bookings();
-			Press(phone, ResourceStrings.BookingsPage_CreateBooking);
+			phone.Tap(ResourceStrings.BookingsPage_CreateBooking);
 			phone.See("[web] " + Api.Url + "booking/");
 			var url = Regex.Match(phone.Screen(), @"\[web\] (\S+)").Groups[1].Value;
 			Assert.Equal($"{Api.Url}booking/b7c1e2a4-1d2e-4f3a-9b8c-0a1b2c3d4e01/{AnnaMember.Guid}", url);
@@ -143,12 +128,12 @@ namespace LoyaltyApp.Tests.App
 		public void BookingDetailShowsTimelineYouAreHereAndQrCode()
 		{
 			var phone = Bookings();
-			Press(phone, "450,00 kr.");
+			phone.Tap("450,00 kr.");
 			phone.See("== " + ResourceStrings.MyBooking);
 			var start = AnnaMember.Reservations.Single(r => r.Id == 101).Start;
 			Until(phone, $@"{start.AddMinutes(-15):HH:mm}\n\d+ +Check in\n\d+ +You are here\n");
 
-			Press(phone, "Bowling");
+			phone.Tap("Bowling");
 			phone.See("Lane 8");
 			Until(phone, @"Lane 7\n\d+ +Registered names\n");
 			phone.See("CHECK IN");
@@ -161,16 +146,16 @@ namespace LoyaltyApp.Tests.App
 		public void BowlingPlayersAreNamedPerLaneAndSaved()
 		{
 			var phone = Bookings();
-			Press(phone, "450,00 kr.");
-			Press(phone, "Bowling");
-			Press(phone, "Lane 8");
+			phone.Tap("450,00 kr.");
+			phone.Tap("Bowling");
+			phone.Tap("Lane 8");
 			phone.See("== " + ResourceStrings.AddNamesPopupPage_AddNames);
 			phone.Type(phone.Line("Player 1") + 1, "Ida");
-			Press(phone, "+");
-			Press(phone, "+");
+			phone.Tap("+");
+			phone.Tap("+");
 			phone.Type(phone.Line("Player 3") + 1, "Karl");
 			phone.Tap(phone.Line("Player 3") + 5);
-			Press(phone, "SAVE");
+			phone.Tap("SAVE");
 
 			// The empty second row is left out.
 			Until(phone, @"Lane 8\n\d+ +Registered names\n\d+ +2\n");
@@ -188,14 +173,14 @@ namespace LoyaltyApp.Tests.App
 			AddBooking(5, 2 * 24 * 60, paid: true);
 			var phone = Bookings();
 
-			Press(phone, "5 " + ResourceStrings.Activities);
-			Press(phone, "CHECK IN");
+			phone.Tap("5 " + ResourceStrings.Activities);
+			phone.Tap("CHECK IN");
 			phone.See(ResourceStrings.BookingPage_Check_In_Failed);
 			phone.Back();
 			phone.Back();
 
-			Press(phone, "3 " + ResourceStrings.Activities);
-			Press(phone, "CHECK IN");
+			phone.Tap("3 " + ResourceStrings.Activities);
+			phone.Tap("CHECK IN");
 			phone.See(ResourceStrings.BookingPage_SettledTheBill.ToUpper());
 			Until(phone, ResourceStrings.YourBooking + @"\n.*\n\d+ +Checked in\n");
 			lock (Api.Store)
@@ -206,8 +191,8 @@ namespace LoyaltyApp.Tests.App
 		public void UnpaidCheckInOpensTheBillInTheDepartmentsCurrency()
 		{
 			var phone = Bookings();
-			Press(phone, "450,00 kr.");
-			Press(phone, "CHECK IN");
+			phone.Tap("450,00 kr.");
+			phone.Tap("CHECK IN");
 			phone.See("== " + ResourceStrings.SummaryPage_Summary);
 			Until(phone, @"Bowling 1 h\n\d+ +300,00 kr\.\n\d+ +2 x 150\.00\n");
 			Until(phone, @"Shoes\n\d+ +150,00 kr\.\n\d+ +6 x 25\.00\n");
@@ -221,9 +206,9 @@ namespace LoyaltyApp.Tests.App
 			var phone = Bookings();
 			Func<string> pay = () =>
 			{
-				Press(phone, "4 " + ResourceStrings.Activities);
-				Press(phone, "CHECK IN");
-				Press(phone, "PAY");
+				phone.Tap("4 " + ResourceStrings.Activities);
+				phone.Tap("CHECK IN");
+				phone.Tap("PAY");
 				phone.See("/pay/");
 				return Regex.Match(phone.Screen(), @"\[web\] \S+/pay/(\w+)").Groups[1].Value;
 			};
@@ -231,7 +216,7 @@ namespace LoyaltyApp.Tests.App
 			pay();
 			phone.Go("https://loyaltyappapi.example/reject");
 			phone.See("== " + ResourceStrings.SummaryPage_Summary);
-			Press(phone, "PAY");
+			phone.Tap("PAY");
 			phone.See("/pay/");
 			var key = Regex.Match(phone.Screen(), @"/pay/(\w+)").Groups[1].Value;
 			phone.Go("https://loyaltyappapi.example/accept?welreropaymentkey=" + key);
