@@ -258,8 +258,6 @@ namespace Device
                 Application.Current.MainPage.Navigation.PopAllPopupAsync(false);
             Activity._Top = null;
             Xamarin.Forms.Forms.Sheet = null;
-            // A new process starts without the last one's pending start-up action (a tapped notification).
-            _App.GetType("LoyaltyApp.App").GetProperty("AfterInitialiazaitionAction").SetValue(null, null);
             _Messaging = null;
             _Shown = new List<Page>();
         });
