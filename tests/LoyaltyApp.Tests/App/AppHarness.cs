@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Device;
 using LoyaltyApp.Infrastructure.Configuration;
+using LoyaltyApp.Localization;
 using WeltaRioApi;
 using Xunit;
 
@@ -35,6 +36,36 @@ namespace LoyaltyApp.Tests.App
 			// A launch is a new process on a phone: nothing is pending from an earlier one.
 			LoyaltyApp.App.AfterInitialiazaitionAction = null;
 			return Phone.Launch(dataDir ?? Path.Combine(Path.GetTempPath(), "loyaltyapp-" + Guid.NewGuid().ToString("N")));
+		}
+
+		/// <summary>
+		/// Launches the app and signs the member in through the menu's "Log in" and the manual
+		/// login (onWelcome acts on the welcome page first), closing the licence popup of each page.
+		/// </summary>
+		public static Phone SignIn(string email = "anna@example.com", string password = "Bowling123", Action<Phone> onWelcome = null)
+		{
+			var phone = Launch();
+			phone.Licence();
+			phone.Tap("[menu]");
+			phone.Tap("Log in");
+			phone.Licence();
+			onWelcome?.Invoke(phone);
+			phone.Tap(ResourceStrings.WelcomePage_SignInManually);
+			phone.Licence();
+			phone.Type(phone.Line("Email or phone") + 1, email);
+			phone.Type(phone.Line("Password") + 1, password);
+			phone.Tap("Sign in");
+			phone.Licence();
+			return phone;
+		}
+
+		/// <summary>
+		/// Closes the licence popup that pages show (the licence stand-in never grants one).
+		/// </summary>
+		public static void Licence(this Phone phone)
+		{
+			phone.See(ResourceStrings.LicenseIsMissing.Substring(3));
+			phone.Back();
 		}
 
 		/// <summary>

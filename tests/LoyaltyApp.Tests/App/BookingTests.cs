@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -28,23 +27,11 @@ namespace LoyaltyApp.Tests.App
 		static Member AnnaMember => Api.Store.Members.Single(m => m.Email == Anna);
 
 		/// <summary>
-		/// Launches the app, signs in through the manual login (closing the licence popup each login
-		/// page shows) and opens My bookings.
+		/// Launches the app, signs in and opens My bookings.
 		/// </summary>
 		static Phone Bookings(string email = Anna, string password = "Bowling123")
 		{
-			var phone = AppHarness.Launch();
-			Action licence = () => { phone.See(ResourceStrings.LicenseIsMissing.Substring(3)); phone.Back(); };
-			licence();
-			phone.Tap("[menu]");
-			phone.Tap("Log in");
-			licence();
-			phone.Tap("Sign in manually");
-			licence();
-			phone.Type(phone.Line("Email or phone") + 1, email);
-			phone.Type(phone.Line("Password") + 1, password);
-			phone.Tap("Sign in");
-			licence();
+			var phone = AppHarness.SignIn(email, password);
 			phone.Tap("[menu]");
 			phone.Tap(ResourceStrings.MyBookings);
 			phone.See("== " + ResourceStrings.MyBookings);
@@ -77,22 +64,6 @@ namespace LoyaltyApp.Tests.App
 
 		static void Until(Phone phone, string pattern) =>
 			Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(phone.Screen(), pattern), 20000), "Not on screen: " + pattern + "\n" + phone.Screen());
-
-		/// <summary>
-		/// Reads the QR code of a PNG as the stand-in's Bitmap writes it (RGBA, one IDAT, no filters).
-		/// </summary>
-		static string ReadQr(Stream stream)
-		{
-			var png = new MemoryStream();
-			stream.CopyTo(png);
-			var bytes = png.ToArray();
-			Func<int, int> int32 = i => bytes[i] << 24 | bytes[i + 1] << 16 | bytes[i + 2] << 8 | bytes[i + 3];
-			int width = int32(16), height = int32(20);
-			var raw = new MemoryStream();
-			new ZLibStream(new MemoryStream(bytes, 41, int32(33)), CompressionMode.Decompress).CopyTo(raw);
-			var grey = Enumerable.Range(0, width * height).Select(i => raw.GetBuffer()[i / width * (1 + width * 4) + 1 + i % width * 4]).ToArray();
-			return new ZXing.BarcodeReaderGeneric().Decode(new ZXing.RGBLuminanceSource(grey, width, height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8))?.Text;
-		}
 
 		[Fact]
 		public void BookingsListShowsTheBookingsOrTheEmptyWarning()
@@ -138,8 +109,7 @@ namespace LoyaltyApp.Tests.App
 			Until(phone, @"Lane 7\n\d+ +Registered names\n");
 			phone.See("CHECK IN");
 
-			var qr = (StreamImageSource)phone.OnMain(() => ((BookingPage)((MainPage)Application.Current.MainPage).Detail.Navigation.NavigationStack.Last()).FindByName<Image>("QRCode").Source);
-			Assert.Equal("R101-8F3A", ReadQr(qr.Stream(CancellationToken.None).Result));
+			Assert.Equal("R101-8F3A", phone.Qr("QRCode"));
 		}
 
 		[Fact]

@@ -69,7 +69,7 @@ namespace LoyaltyApp.Tests.App
 		[Fact]
 		public void DepartmentChoiceIsKeptAcrossRestartsAndPricesFollowItsCurrency()
 		{
-			var phone = SignIn();
+			var phone = AppHarness.SignIn();
 			phone.Tap("[menu]");
 			phone.Tap("My bookings");
 			phone.See(450m.ToString("c", new CultureInfo("da-DK")));
@@ -113,10 +113,14 @@ namespace LoyaltyApp.Tests.App
 			phone.See("opened: https://www.facebook.com/events/1001");
 		}
 
+		/// <summary>
+		/// The offer's coupon page [15], its QR code a PNG of the barcode service that decodes to the
+		/// code on the screen [45].
+		/// </summary>
 		[Fact]
 		public void OfferOpensItsCouponWithAQrCodeOfTheCode()
 		{
-			var phone = SignIn();
+			var phone = AppHarness.SignIn();
 			phone.Tap("[menu]");
 			phone.Tap("Offers and deals");
 			phone.Licence();
@@ -131,7 +135,7 @@ namespace LoyaltyApp.Tests.App
 		[Fact]
 		public void PunchCardShowsItsStampsAndFlipsToAQrRedeemCode()
 		{
-			var phone = SignIn();
+			var phone = AppHarness.SignIn();
 			phone.Tap("[menu]");
 			phone.Tap("My loyalty cards");
 			phone.Licence();
@@ -146,38 +150,10 @@ namespace LoyaltyApp.Tests.App
 			phone.Tap(ResourceStrings.PunchCardPage_BackToCard);
 			phone.See("Collect stamps for a free pitcher");
 		}
-
-		/// <summary>
-		/// From the start: closes the licence popup, then signs Anna in from the menu's "Log in".
-		/// </summary>
-		static Phone SignIn()
-		{
-			var phone = AppHarness.Launch();
-			phone.Licence();
-			phone.Tap("[menu]");
-			phone.Tap("Log in");
-			phone.Licence();
-			phone.Tap(ResourceStrings.WelcomePage_SignInManually);
-			phone.Licence();
-			phone.Type(phone.Line("Email or phone") + 1, "anna@example.com");
-			phone.Type(phone.Line("Password") + 1, "Bowling123");
-			phone.Tap("Sign in");
-			phone.Licence();
-			return phone;
-		}
 	}
 
 	static class MenuPhone
 	{
-		/// <summary>
-		/// Closes the licence popup that pages show (the stand-in never grants a licence).
-		/// </summary>
-		public static void Licence(this Phone phone)
-		{
-			phone.See(string.Format(ResourceStrings.LicenseIsMissing, ""));
-			phone.Back();
-		}
-
 		/// <summary>
 		/// The screen's numbered lines without their numbers.
 		/// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Threading;
 using Device;
@@ -12,9 +11,6 @@ using LoyaltyApp.Localization;
 using TinyIoC;
 using Xamarin.Forms;
 using Xunit;
-using ZXing;
-using ZXing.Common;
-using ZXing.QrCode;
 
 namespace LoyaltyApp.Tests.App
 {
@@ -25,39 +21,13 @@ namespace LoyaltyApp.Tests.App
 	{
 		static string Push(int type, string guid) => $"{{\"title\":\"Type {type}\",\"message\":\"Tap to see\",\"notificationmessagetypeid\":\"{type}\",\"Guid\":\"{guid}\"}}";
 
-		static void Licence(Phone phone)
-		{
-			phone.See(ResourceStrings.LicenseIsMissing.Substring(3));
-			phone.Back();
-		}
-
-		/// <summary>
-		/// Launches and signs in as anna from the welcome page (after onWelcome there).
-		/// </summary>
-		static Phone SignedIn(Action<Phone> onWelcome = null)
-		{
-			var phone = AppHarness.Launch();
-			Licence(phone);
-			phone.Tap("[menu]");
-			phone.Tap("Log in");
-			Licence(phone);
-			onWelcome?.Invoke(phone);
-			phone.Tap("Sign in manually");
-			Licence(phone);
-			phone.Type(phone.Line("Email or phone") + 1, "anna@example.com");
-			phone.Type(phone.Line("Password") + 1, "Bowling123");
-			phone.Tap("Sign in");
-			Licence(phone);
-			return phone;
-		}
-
 		static readonly (int, string, string)[] Items = { (1, "c0000000-0000-4000-8000-000000000002", "== Offer =="), (2, "90000000-0000-4000-8000-000000000001", "== Loyalty card =="),
 			(3, "e0000000-0000-4000-8000-000000000001", "== Events =="), (4, "e0000000-0000-4000-8000-000000000011", "== News ==") };
 
 		[Fact]
 		public void PushInTheForegroundShowsItsPopupAndOpensItsPage()
 		{
-			var phone = SignedIn();
+			var phone = AppHarness.SignIn();
 			phone.Push("{\"title\":\"Hello\",\"message\":\"Bowling tonight\"}");
 			phone.See("Bowling tonight");
 			foreach (var (type, guid, page) in Items)
@@ -76,7 +46,7 @@ namespace LoyaltyApp.Tests.App
 		[Fact]
 		public void PushInTheBackgroundOpensFromTheTray()
 		{
-			var phone = SignedIn();
+			var phone = AppHarness.SignIn();
 			phone.Back();
 			foreach (var (type, guid, page) in Items)
 			{
@@ -110,7 +80,7 @@ namespace LoyaltyApp.Tests.App
 			Java.Util.Locale.Default = new Java.Util.Locale("sv", "SE");
 			try
 			{
-				var phone = SignedIn();
+				var phone = AppHarness.SignIn();
 				var token = File.ReadAllText(Path.Combine(phone.DataDir, "fcm-token"));
 				var device = token.ToGuid();
 				Assert.Equal(device, phone.OnMain(() => TinyIoCContainer.Current.Resolve<ISessionData>().Account.DeviceGuid));
@@ -139,12 +109,12 @@ namespace LoyaltyApp.Tests.App
 			var restore = Capture(out var log);
 			try
 			{
-				SignedIn(phone =>
+				AppHarness.SignIn(onWelcome: phone =>
 				{
 					phone.Tap("Create new account");
-					Licence(phone);
+					phone.Licence();
 					phone.Back();
-					Licence(phone);
+					phone.Licence();
 				});
 			}
 			finally
@@ -156,58 +126,6 @@ namespace LoyaltyApp.Tests.App
 		}
 
 		/// <summary>
-		/// The offer page's QR code is a PNG that decodes to the coupon code on the screen (job 45).
-		/// </summary>
-		[Fact]
-		public void OfferQrDecodesToItsCouponCode()
-		{
-			var phone = SignedIn();
-			phone.Tap("[menu]");
-			phone.Tap("Offers and deals");
-			Licence(phone);
-			phone.Tap("Free game");
-			phone.See("== Offer ==");
-			var png = phone.OnMain(() =>
-			{
-				IEnumerable<Element> all(Element e) => ((IElementController)e).LogicalChildren.SelectMany(all).Prepend(e);
-				var page = ((NavigationPage)((FlyoutPage)Xamarin.Forms.Application.Current.MainPage).Detail).CurrentPage;
-				var source = all(page).OfType<Image>().Select(i => i.Source).OfType<StreamImageSource>().Single();
-				var bytes = new MemoryStream();
-				source.Stream(CancellationToken.None).Result.CopyTo(bytes);
-				return bytes.ToArray();
-			});
-			phone.See(DecodeQr(png));
-		}
-
-		/// <summary>
-		/// The QR code in an 8-bit RGBA PNG.
-		/// </summary>
-		static string DecodeQr(byte[] png)
-		{
-			int width = 0, height = 0;
-			var data = new MemoryStream();
-			for (var i = 8; i < png.Length; )
-			{
-				var length = png[i] << 24 | png[i + 1] << 16 | png[i + 2] << 8 | png[i + 3];
-				var type = System.Text.Encoding.ASCII.GetString(png, i + 4, 4);
-				if (type == "IHDR")
-				{
-					width = png[i + 10] << 8 | png[i + 11];
-					height = png[i + 14] << 8 | png[i + 15];
-				}
-				else if (type == "IDAT")
-					data.Write(png, i + 8, length);
-				i += 12 + length;
-			}
-			data.Position = 0;
-			var raw = new MemoryStream();
-			new ZLibStream(data, CompressionMode.Decompress).CopyTo(raw);
-			var rgba = raw.ToArray().Where((_, k) => k % (1 + width * 4) != 0).ToArray();
-			var image = new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource(rgba, width, height, RGBLuminanceSource.BitmapFormat.RGBA32)));
-			return new QRCodeReader().decode(image, new Dictionary<DecodeHintType, object> { [DecodeHintType.PURE_BARCODE] = true }).Text;
-		}
-
-		/// <summary>
 		/// Join event opens the browser; an app link the phone cannot open falls back to the
 		/// browser address (job 46).
 		/// </summary>
@@ -215,7 +133,7 @@ namespace LoyaltyApp.Tests.App
 		public void OpenUrlOpensTheLinkOrFallsBackToTheBrowser()
 		{
 			var phone = AppHarness.Launch();
-			Licence(phone);
+			phone.Licence();
 			phone.OnMain(() =>
 			{
 				TinyIoCContainer.Current.Resolve<IOpenUrlService>().TryOpen("fb://event/1001", "https://www.facebook.com/events/1001?fallback");
@@ -223,7 +141,7 @@ namespace LoyaltyApp.Tests.App
 			});
 			phone.See("opened: https://www.facebook.com/events/1001?fallback");
 			phone.Tap("[tab] Events");
-			Licence(phone);
+			phone.Licence();
 			// The carousel's items stand above its button: swipe to the second event and back.
 			phone.Tap(phone.Line("Show event") - 2);
 			phone.See("Kids tournament");
