@@ -163,7 +163,7 @@ namespace WeltaRioApi
 					var token = Q(c, "refreshToken");
 					var session = s.Sessions.FirstOrDefault(x => x.Refresh == token && x.RefreshExpires > DateTime.UtcNow && s.ByGuid(x.User) != null);
 					if (session == null) return J(new { Success = false }, 400);
-					// The same access token lives on: the app retries with the value it already holds.
+					session.Access = Store.NewToken(24);
 					session.AccessExpires = DateTime.UtcNow + Store.AccessTtl;
 					SetTokenCookies(c, session);
 					return J(new { Success = true, Guid = session.User, session.LoginType });

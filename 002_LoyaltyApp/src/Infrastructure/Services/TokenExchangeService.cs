@@ -97,8 +97,7 @@ namespace LoyaltyApp.Infrastructure.Services
 
                     if (refreshResult.Content?.Success ?? false)
                     {
-                        // Reads cookies from the original 401 result, not from refreshResult.
-                        UpdateTokenCookiesFromResponse(result.Cookies);
+                        UpdateTokenCookiesFromResponse(refreshResult.Cookies);
                         return true;
                     }
                 }
