@@ -16,6 +16,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Firebase.Messaging;
+using Java.Interop;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -220,6 +221,13 @@ namespace Device
             Frame();
             Navigate(_WebViews.FirstOrDefault() ?? throw new InvalidOperationException("No web view on the screen."), url);
         });
+
+        /// <summary>
+        /// Calls the method that the activity on top exports to Java under name, as a UI test's
+        /// back door does, and returns its answer.
+        /// </summary>
+        public object Invoke(string name) => OnMain(() => Activity._Top.GetType().GetMethods()
+            .Single(m => m.GetCustomAttribute<ExportAttribute>()?.Name == name).Invoke(Activity._Top, null));
 
         /// <summary>
         /// A Firebase data message with these string values arrives, as FCM delivers it: to the

@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Java.Interop;
 using LoyaltyApp.Infrastructure.Configuration;
 using LoyaltyApp.Infrastructure.PushNotifications;
 using LoyaltyApp.Infrastructure.PushNotifications.Messages;
+using LoyaltyApp.Infrastructure.Session;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using TinyIoC;
@@ -57,6 +59,12 @@ namespace LoyaltyApp.Droid
             else
                 base.OnBackPressed();
         }
+
+        /// <summary>
+        /// The UI tests' back door: the visible menu as JSON.
+        /// </summary>
+        [Export("GetMenuItems")]
+        public string GetMenuItems() => BackdoorMethodHelpers.GetMenuItems();
 
         /// <summary>
         /// FirebaseService put the title, the message and the custom data into the intent's extras.

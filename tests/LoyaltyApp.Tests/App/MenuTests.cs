@@ -11,7 +11,6 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Device;
-using LoyaltyApp.Infrastructure.Session;
 using LoyaltyApp.Localization;
 using Xamarin.Forms;
 using Xunit;
@@ -50,7 +49,7 @@ namespace LoyaltyApp.Tests.App
 				phone.See("Log in");
 				var texts = phone.Texts();
 				Assert.Equal(menu, texts.Where((t, i) => i > 0 && texts[i - 1] == "[item]"));
-				var backdoor = JsonDocument.Parse(phone.OnMain(() => BackdoorMethodHelpers.GetMenuItems())).RootElement.GetProperty("MenuItems").EnumerateArray();
+				var backdoor = JsonDocument.Parse((string)phone.Invoke("GetMenuItems")).RootElement.GetProperty("MenuItems").EnumerateArray();
 				Assert.Equal(menu, backdoor.Select(m => m.GetProperty("Name").GetString()));
 				Assert.Equal(new[] { "Log in" }, backdoor.Where(m => m.GetProperty("IsLogin").GetBoolean()).Select(m => m.GetProperty("Name").GetString()));
 
