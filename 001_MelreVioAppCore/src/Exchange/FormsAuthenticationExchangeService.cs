@@ -31,7 +31,7 @@ namespace MelreVio.App.Core.Exchange
             // Attach the stored cookie before the call, then store any renewed cookie from the
             // response, so the session follows the server's latest value.
             cookies = HandleFormsAuthenticationCookie(cookies);
-            var result = await base.Get<T>(resource, data, timeoutOverride, cookies: cookies);
+            var result = await base.Get<T>(resource, data, timeoutOverride, requestedCulture, maxRetries, cookies);
             UpdateFormsAuthenticationCookie(result.Cookies);
             return result;
         }
@@ -39,7 +39,7 @@ namespace MelreVio.App.Core.Exchange
         public override async Task<ExchangeResult<T>> Post<T>(string resource, object data, TimeSpan? timeoutOverride, System.Globalization.CultureInfo requestedCulture = null, int maxRetries = 0, List<Cookie> cookies = null)
         {
             cookies = HandleFormsAuthenticationCookie(cookies);
-            var result = await base.Post<T>(resource, data, timeoutOverride, cookies: cookies);
+            var result = await base.Post<T>(resource, data, timeoutOverride, requestedCulture, maxRetries, cookies);
             UpdateFormsAuthenticationCookie(result.Cookies);
             return result;
         }
@@ -47,7 +47,7 @@ namespace MelreVio.App.Core.Exchange
         public override async Task<ExchangeResult<T>> PostAsParams<T>(string resource, object data, TimeSpan? timeoutOverride = null, System.Globalization.CultureInfo requestedCulture = null, int maxRetries = 0, List<Cookie> cookies = null)
         {
             cookies = HandleFormsAuthenticationCookie(cookies);
-            var result = await base.PostAsParams<T>(resource, data, timeoutOverride, cookies: cookies);
+            var result = await base.PostAsParams<T>(resource, data, timeoutOverride, requestedCulture, maxRetries, cookies);
             UpdateFormsAuthenticationCookie(result.Cookies);
             return result;
         }

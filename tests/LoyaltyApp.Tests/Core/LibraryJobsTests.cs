@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -59,6 +60,23 @@ namespace LoyaltyApp.Tests.Core
 
 			Assert.Equal(new[] { null, ".ASPXAUTH=ticket", null }, server.Requests.Select(x => x.Request.Headers["Cookie"]));
 			Assert.Equal((null, false), (service.FormsAuthentication, service.RememberMe));
+		}
+
+		[Theory]
+		[InlineData("Get")]
+		[InlineData("Post")]
+		[InlineData("PostAsParams")]
+		public async Task FormsAuthenticationPassesTheCultureAndRetriesOn(string method)
+		{
+			using var server = new TestServer((response, n) => { response.StatusCode = n == 1 ? 500 : 200; return "{}"; });
+			var service = new FormsExchange(server.Address);
+			var culture = new CultureInfo("da-DK");
+			var result = await (method == "Get" ? service.Get<Item>("me", null, null, culture, 1)
+				: method == "Post" ? service.Post<Item>("me", new Item(), null, culture, 1)
+				: service.PostAsParams<Item>("me", null, null, culture, 1));
+
+			Assert.Equal(new[] { "da-DK", "da-DK" }, server.Requests.Select(x => x.Request.Headers["locale"]));
+			Assert.True(result.Response.IsSuccessStatusCode);
 		}
 
 		[Fact]
