@@ -26,15 +26,18 @@ namespace MelreVio.App.Core.ErrorHandling
 		        {
 		            // With a positive delay the retry runs in a continuation, so this call returns
 		            // before the next attempt and later failures reach errorHandler on another
-		            // thread, not the caller.
+		            // thread, not the caller. Without an errorHandler the caller waits for the
+		            // retries, so the last failure is thrown to it.
 		            if (retryDelay.Ticks > 0)
 		            {
-                        //Delay the next function call without blocking
-                        Task.Delay((int) retryDelay.TotalMilliseconds).ContinueWith(task =>
+                        //Delay the next function call without blocking, unless the caller waits (no errorHandler)
+                        var retry = Task.Delay((int) retryDelay.TotalMilliseconds).ContinueWith(task =>
 		                {
 		                    Retry(action, retryDelay, retryCount - 1, errorHandler, retryCondition);
                             return false;
                         });
+                        if (errorHandler == null)
+                            retry.GetAwaiter().GetResult();
                     }
                     else                    // Retry again -> recursion until ctr reaches 0.
 		            {

@@ -153,6 +153,14 @@ namespace LoyaltyApp.Tests.Core
 			Assert.Equal((attempts, handled), (tries, caught is TimeoutException));
 		}
 
+		[Fact]
+		public void RetryWithADelayAndNoHandlerThrowsTheLastFailureToTheCaller()
+		{
+			int tries = 0;
+			var e = Assert.Throws<AggregateException>(() => ErrorHandling.Retry(() => throw new TimeoutException((++tries).ToString()), TimeSpan.FromMilliseconds(20), 2, null, null));
+			Assert.Equal((3, "3"), (tries, e.InnerException.Message));
+		}
+
 		[Theory]
 		[InlineData(false, "1,2,3")] // no discard: StartNewDiscardAll throws, all run in order
 		[InlineData(true, "1,4")]    // discard: the pending 2 and 3 give way to 4
