@@ -12,9 +12,9 @@ namespace MelreVio.App.Core.Extensions
         public static int IndexOf(this IEnumerable self, object obj)
         {
             int indexOf = -1;
+            // A new enumerator already starts before the first item; Reset would throw on
+            // iterator blocks.
             IEnumerator gen = self.GetEnumerator();
-            // Reset can throw on some enumerators, for example iterator blocks.
-            gen.Reset();
             for (int index = 0; gen.MoveNext(); ++index)
             {
                 if (gen.Current == obj)

@@ -204,7 +204,7 @@ namespace LoyaltyApp.Tests.Core
 		{
 			object a = new object(), b = new object();
 			IEnumerable items = new[] { a, b };
-			Assert.Equal((1, -1), (items.IndexOf(b), items.IndexOf(new object())));
+			Assert.Equal((1, -1, 0), (items.IndexOf(b), items.IndexOf(new object()), b.Yield().IndexOf(b))); // Yield is an iterator block
 			Assert.True(new[] { 1, 2 }.None(x => x > 2));
 			Assert.Equal(new[] { 1, 2, 3, 4 }, new List<int> { 1, 2, 3, 4 }.AsRandom().OrderBy(x => x));
 			Assert.Equal(("a, , c", (string)null), (new[] { "a", null, "c" }.Join(", "), ((string[])null).Join(", ")));
