@@ -110,12 +110,12 @@ namespace MelreVio.App.Core.Exchange
 
 		private string GetQueryParameter(string key, object value)
 		{
-			// Only DateTime gets round-trip "O" formatting. All other values use the current
-			// culture through string.Format, so decimals can come out with a comma.
+			// Only DateTime gets round-trip "O" formatting. All other values use the invariant
+			// culture through string.Format, so decimals always come out with a point.
 			if (value is DateTime)
 				value = ((DateTime)value).ToString("O"); // ISO 8601 format
 
-			return Uri.EscapeDataString(key) + "=" + Uri.EscapeDataString(string.Format("{0}", value));
+			return Uri.EscapeDataString(key) + "=" + Uri.EscapeDataString(string.Format(CultureInfo.InvariantCulture, "{0}", value));
 		}
 		#endregion
 		public virtual async Task<ExchangeResult<T>> Get<T>(string resource, object data = null, TimeSpan? timeoutOverride = null, System.Globalization.CultureInfo requestedCulture = null, int maxRetries = 0, List<Cookie> cookies = null)

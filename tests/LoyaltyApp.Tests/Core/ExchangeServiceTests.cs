@@ -32,17 +32,18 @@ namespace LoyaltyApp.Tests.Core
 		[Fact]
 		public async Task GetSendsQueryLocaleAndCookiesAndReadsJson()
 		{
+			CultureInfo.CurrentCulture = new CultureInfo("da-DK"); // a decimal comma; the change stays inside this async test
 			using var server = new TestServer((response, n) =>
 			{
 				response.AppendCookie(new Cookie("token", "t2"));
 				return "{\"Result\":{\"Name\":\"cup\",\"Count\":2},\"ContainErrors\":false}";
 			});
 			var result = await new Exchange(server.Address).Get<ApiResult<Item>>("api/items",
-				new { q = "a b", at = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc) },
+				new { q = "a b", at = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc), price = 1.5m },
 				requestedCulture: new CultureInfo("da-DK"), cookies: new List<Cookie> { new Cookie("session", "s1") });
 
 			var (request, _) = Assert.Single(server.Requests);
-			Assert.Equal("GET /api/items?q=a%20b&at=2024-05-01T12%3A00%3A00.0000000Z", $"{request.HttpMethod} {request.RawUrl}");
+			Assert.Equal("GET /api/items?q=a%20b&at=2024-05-01T12%3A00%3A00.0000000Z&price=1.5", $"{request.HttpMethod} {request.RawUrl}");
 			Assert.Equal(("da-DK", "session=s1"), (request.Headers["locale"], request.Headers["Cookie"]));
 			Assert.Equal(("cup", 2), (result.Content.Result.Name, result.Content.Result.Count));
 			Assert.Equal("token=t2", Assert.Single(result.Cookies).ToString());
