@@ -156,7 +156,7 @@ namespace MelreVio.App.Core.ErrorHandling
             IList<Exception> multipleExceptions = null;
 
 	        // Loader and aggregate exceptions carry several causes; each is added alongside the
-	        // single InnerException.
+	        // single InnerException, which is skipped when it is already one of them.
 	        if (exception is ReflectionTypeLoadException rt)
 	        {
                 multipleExceptions = rt.LoaderExceptions.ToList();
@@ -168,7 +168,7 @@ namespace MelreVio.App.Core.ErrorHandling
 	            multipleExceptions = ag.Flatten().InnerExceptions.ToList();
 	        }
 
-	        if (inner != null && count < innerExceptionLimit)
+	        if (inner != null && count < innerExceptionLimit && multipleExceptions?.Contains(inner) != true)
 	        {
 	            model.InnerExceptions.Add(ExceptionToDTOModel(inner, innerExceptionLimit, count + 1));
 	        }

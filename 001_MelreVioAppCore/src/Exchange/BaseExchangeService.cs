@@ -191,8 +191,8 @@ namespace MelreVio.App.Core.Exchange
 				}
 			}
 
-			// A transport failure comes back as a result with only the WebException status set and
-			// no response. It is not thrown.
+			// A transport failure comes back as a result with the WebException and its status set
+			// and no response. It is not thrown.
 			if (result.WebException != null)
 			{
 				return await HandleWebException<T>(result.WebException, result.Request, originalRequest, hasRedirected, timeoutOverride, maxRetries);
@@ -205,7 +205,7 @@ namespace MelreVio.App.Core.Exchange
 
 		protected virtual async Task<ExchangeResult<T>> HandleWebException<T>(WebException exception, HttpRequestMessage request, HttpRequestMessage originalRequest, bool hasRedirected = false, TimeSpan? timeoutOverride = null, int maxRetries = 0)
 		{
-			return new ExchangeResult<T>(default(T), request, null, null, null, exception.Status);
+			return new ExchangeResult<T>(default(T), request, null, null, exception, exception.Status);
 		}
 
 		

@@ -17,7 +17,7 @@ namespace MelreVio.App.Core.Extensions
 			// Exactly three distinct names are all listed, and only four or more are cut short.
 			if (initialsDistinct.Count() > 3)
 			{
-				text = initialsDistinct.Take(2).Join(", ") + ", mfl.".ToLower();
+				text = (initialsDistinct.Take(2).Join(", ") + ", mfl.").ToLower();
 			}
 			return text;
 		}

@@ -38,7 +38,7 @@ namespace MelreVio.App.Core.Tasks
 			}
 		}
 
-		public bool AnyActionInQueue { get=> ActionList.Any();}
+		public bool AnyActionInQueue { get { lock (lockObject) { return ActionList.Any(); } } }
 		public bool IsBusy { get; private set; }
 		/// <summary>
 		/// Drops every pending action and keeps only this one. The running action still finishes.
