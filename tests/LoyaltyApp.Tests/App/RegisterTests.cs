@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Device;
 using Xunit;
 
@@ -131,6 +132,10 @@ namespace LoyaltyApp.Tests.App
 			phone.Type("[entry]", "12345678");
 			phone.Tap("Send code");
 			Until(phone, "Phone number already exists in the system.", close: true);
+			// A short number gets no code of its own: the server refuses the SMS.
+			phone.Type("[entry]", "007");
+			phone.Tap("Send code");
+			Until(phone, "Invalid phone number", close: true);
 			phone.Type("[entry]", "22334455");
 			phone.Tap("Send code");
 			Until(phone, "Please enter the verification code");
@@ -142,7 +147,9 @@ namespace LoyaltyApp.Tests.App
 			phone.Tap("Resend");
 			Assert.True(SpinWait.SpinUntil(() => AppHarness.Api.Outbox.Count(m => m.To == "+4522334455") == 2 && !phone.Screen().Contains("[busy]"), 10000));
 			phone.Type("[entry]", AppHarness.Api.LastSecret("+4522334455"));
-			phone.Tap("Submit");
+			// The phone stays responsive while the save waits for the server.
+			lock (AppHarness.Api.Store)
+				Assert.True(Task.Run(() => phone.Tap("Submit")).Wait(5000));
 			Until(phone, "[menu]");
 			phone.Tap("[menu]");
 			phone.See("Settings");
@@ -150,6 +157,44 @@ namespace LoyaltyApp.Tests.App
 			{
 				var member = AppHarness.Api.Store.ByEmail("fiona@example.com");
 				Assert.Equal(("Fiona Berg", 2, new DateTime(1991, 2, 3), "+4522334455"), (member.FullName, member.Gender, member.Birthday, member.PhoneNumber));
+			}
+		}
+
+		/// <summary>
+		/// Without SMS the number is checked and saved at once; a default country that is not listed
+		/// leaves the first one chosen.
+		/// </summary>
+		[Fact]
+		public void WithoutSmsTheCheckedNumberIsSavedWithTheFirstCountry()
+		{
+			var setup = AppHarness.Api.Store.Setup;
+			lock (AppHarness.Api.Store)
+				(setup["IsSendSMS"], setup["DefaultCountry"]) = (false, "Atlantis");
+			try
+			{
+				var phone = Welcome();
+				phone.Tap("Create new account");
+				Until(phone, "Register");
+				Fill(phone, "Full name", "Nora Lund");
+				Fill(phone, "Email address", "nora@example.com");
+				Fill(phone, "Password", "Pins2025");
+				phone.Tap("Register");
+				Until(phone, "Please enter your phone number");
+				phone.See("+45");
+				phone.Type("[entry]", "22 33");
+				phone.Tap("Submit");
+				Until(phone, "Phone number is not valid.", close: true);
+				phone.Type("[entry]", "22335566");
+				phone.Tap("Submit");
+				Until(phone, "[menu]");
+				Assert.Null(phone.Crash);
+				lock (AppHarness.Api.Store)
+					Assert.Equal("+4522335566", AppHarness.Api.Store.ByEmail("nora@example.com").PhoneNumber);
+			}
+			finally
+			{
+				lock (AppHarness.Api.Store)
+					(setup["IsSendSMS"], setup["DefaultCountry"]) = (true, "Denmark");
 			}
 		}
 	}

@@ -23,8 +23,6 @@ namespace LoyaltyApp.Content.MobileVerification
     {
         private ISessionData _SessionData;
 
-        private const string TestVerificationCode = "007";
-
         private string _Code;
         private MobileVerificationPageType _MobileVerificationPageType;
 
@@ -120,7 +118,8 @@ namespace LoyaltyApp.Content.MobileVerification
                     Countries = new List<ISDCountryCodeModel>(countriesResult.Content);
                     if(_SessionData.AppData.DefaultCountry != null)
                     {
-                        SelectedCountry = Countries.FirstOrDefault(c => c.Name.Equals(_SessionData.AppData.DefaultCountry, StringComparison.OrdinalIgnoreCase));
+                        SelectedCountry = Countries.FirstOrDefault(c => c.Name.Equals(_SessionData.AppData.DefaultCountry, StringComparison.OrdinalIgnoreCase))
+                            ?? Countries.FirstOrDefault();
                     }
                     else
                     {
@@ -142,9 +141,9 @@ namespace LoyaltyApp.Content.MobileVerification
                     _SessionData.AppData.SolutionId,
                     phoneNumber: GetPhoneNumber());
 
-                if (PhoneNumber.Value == TestVerificationCode)
+                if (!PhoneNumber.GetValidationResult())
                 {
-                    await CreateOrUpdateUser();
+                    ShowErrorToast(PhoneNumber.ErrorText);
                 }
                 else if (!isPhoneNumberInUse.Content)
                 {
@@ -169,7 +168,7 @@ namespace LoyaltyApp.Content.MobileVerification
 
                     if (VerificationCode.GetValidationResult())
                     {
-                        if (_Code != VerificationCode.Value && _Code != TestVerificationCode)
+                        if (_Code != VerificationCode.Value)
                         {
                             ShowErrorToast(ResourceStrings.PhoneNumberVerificationViewModel_IncorrectCode);
                         }
@@ -213,11 +212,11 @@ namespace LoyaltyApp.Content.MobileVerification
 
                 ExchangeResult<ExecuteResult> updateResult = await TinyIoCContainer.Current.Resolve<ILoyaltyUserAppService>().UpdateLoyaltyUserPersonalData(updateModel);
 
-                if (!updateResult.Content.Success)
+                if (updateResult?.Content?.Success == false)
                 {
                     ShowErrorToast(updateResult.Content.Message);
                 }
-                else
+                else if (updateResult?.Content != null)
                 {
                     _SessionData.Account.UpdateUserPersonalDataInformationInSession(updateModel);
                     if (Application.Current.MainPage is MainPage mainPage)
@@ -233,31 +232,23 @@ namespace LoyaltyApp.Content.MobileVerification
         {
             WorkStart(ResourceStrings.PhoneNumberVerification_SendingCode);
 
-            if (PhoneNumber.Value == TestVerificationCode)
+            if (PhoneNumber.GetValidationResult())
             {
-                _Code = TestVerificationCode;
-                IsCodeSent = true;
-            }
-            else
-            {
-                if (PhoneNumber.GetValidationResult())
+                ExchangeResult<bool> isPhoneNumberInUse = await TinyIoCContainer.Current.Resolve<ILoyaltyUserAppService>().IsSetupDataInUse(_SessionData.AppData.SolutionId,
+                    phoneNumber: GetPhoneNumber());
+                if (!isPhoneNumberInUse.Content)
                 {
-                    ExchangeResult<bool> isPhoneNumberInUse = await TinyIoCContainer.Current.Resolve<ILoyaltyUserAppService>().IsSetupDataInUse(_SessionData.AppData.SolutionId,
-                        phoneNumber: GetPhoneNumber());
-                    if (!isPhoneNumberInUse.Content)
-                    {
-                        await SendSMSCode(_SessionData.AppData.LoyaltyAppGuid, _SessionData.AppData.SolutionId, GetPhoneNumber());
-                    }
-                    else
-                    {
-                        ShowErrorToast(string.Format(ResourceStrings.LoyaltyApp_MessagePattern_AlreadyExistsInTheSystem,
-                            ResourceStrings.PhoneNumberVerificationPage_PhoneNumber));
-                    }
+                    await SendSMSCode(_SessionData.AppData.LoyaltyAppGuid, _SessionData.AppData.SolutionId, GetPhoneNumber());
                 }
                 else
                 {
-                    ShowErrorToast(PhoneNumber.ErrorText);
+                    ShowErrorToast(string.Format(ResourceStrings.LoyaltyApp_MessagePattern_AlreadyExistsInTheSystem,
+                        ResourceStrings.PhoneNumberVerificationPage_PhoneNumber));
                 }
+            }
+            else
+            {
+                ShowErrorToast(PhoneNumber.ErrorText);
             }
 
             WorkEnded();
@@ -284,7 +275,7 @@ namespace LoyaltyApp.Content.MobileVerification
 
         private string GetPhoneNumber()
         {
-            return SelectedCountry.DialCode + PhoneNumber.Value;
+            return SelectedCountry?.DialCode + PhoneNumber.Value;
         }
 
         private void AddValidations()

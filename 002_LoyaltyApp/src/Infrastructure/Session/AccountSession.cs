@@ -121,10 +121,9 @@ namespace LoyaltyApp.Infrastructure.Session
             if (CurrentUser != null)
             {
                 ExchangeResult<ApiResult<LoyaltyUserSessionModel>> result = null;
-                // The save runs on a thread-pool task and is blocked on with Wait(), so this async
-                // method holds its caller's thread until the save finishes. A failure inside
-                // surfaces as an AggregateException here.
-                Task.Run(async () =>
+                // The save runs on a thread-pool task and is awaited, so the caller's thread stays
+                // free while it runs.
+                await Task.Run(async () =>
                 {
                     var model = new LoyaltyUserSaveModel
                     {
@@ -133,7 +132,7 @@ namespace LoyaltyApp.Infrastructure.Session
                         SolutionId = _SolutionId
                     };
                     result =await TinyIoCContainer.Current.Resolve<ILoyaltyUserAppService>().SaveLoyaltyUser(model);
-                }).Wait();
+                });
                 // A null result or null Content means the save produced nothing usable and ends in
                 // the generic create-user failure message.
                 if (result?.Content != null)
