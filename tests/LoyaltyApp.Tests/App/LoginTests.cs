@@ -304,19 +304,30 @@ namespace LoyaltyApp.Tests.App
 			phone.Tap("Resend");
 			Assert.True(SpinWait.SpinUntil(() => AppHarness.Api.LastSecret("bo@example.com") != first, TimeSpan.FromSeconds(10)));
 
-			phone.Back();
-			Pass(phone);
-			phone.Tap("Phone");
-			Pass(phone);
-			phone.See("Denmark");
-			phone.Type("[entry] :", "+45 8765");
-			phone.Tap("SEND PASSWORD");
-			phone.See("Phone number is not valid.");
-			phone.Back();
-			phone.Type("[entry] :", "87654321");
-			phone.Tap("SEND PASSWORD");
-			phone.See("Check your messages");
-			Assert.NotNull(AppHarness.Api.LastSecret("+4587654321"));
+			// A default country that is not listed leaves the first one chosen.
+			EditStore(s => s.Setup["DefaultCountry"] = "Atlantis");
+			try
+			{
+				phone = Start();
+				ManualLogin(phone);
+				phone.Tap("Forgot password?");
+				Pass(phone);
+				phone.Tap("Phone");
+				Pass(phone);
+				phone.See("Country: Denmark (");
+				phone.Type("[entry] :", "+45 8765");
+				phone.Tap("SEND PASSWORD");
+				phone.See("Phone number is not valid.");
+				phone.Back();
+				phone.Type("[entry] :", "87654321");
+				phone.Tap("SEND PASSWORD");
+				phone.See("Check your messages");
+				Assert.NotNull(AppHarness.Api.LastSecret("+4587654321"));
+			}
+			finally
+			{
+				EditStore(s => s.Setup["DefaultCountry"] = "Denmark");
+			}
 		}
 
 		[Fact]

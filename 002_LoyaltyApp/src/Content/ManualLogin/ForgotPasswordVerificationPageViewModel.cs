@@ -135,10 +135,10 @@ namespace LoyaltyApp.Content.ManualLogin
                         Countries = new List<ISDCountryCodeModel>(http.Content);
                         if (_SessionData.AppData.DefaultCountry != null)
                         {
-                            // Matched by country name ignoring case; when no name matches,
-                            // SelectedCountry becomes null rather than falling back to the first
-                            // entry.
-                            SelectedCountry = Countries.FirstOrDefault(c => c.Name.Equals(_SessionData.AppData.DefaultCountry, StringComparison.OrdinalIgnoreCase));
+                            // Matched by country name ignoring case; when no name matches, the
+                            // first entry is selected.
+                            SelectedCountry = Countries.FirstOrDefault(c => c.Name.Equals(_SessionData.AppData.DefaultCountry, StringComparison.OrdinalIgnoreCase))
+                                ?? Countries.FirstOrDefault();
                         }
                         else
                         {
@@ -184,12 +184,12 @@ namespace LoyaltyApp.Content.ManualLogin
         }
 
         /// <summary>
-        /// Requires SelectedCountry to be set; it stays null when country codes were not loaded or
-        /// when no entry matches the default country name.
+        /// SelectedCountry stays null when country codes were not loaded; the typed digits are then
+        /// used without a dial code.
         /// </summary>
         string GetPhoneNumber()
         {
-            return SelectedCountry.DialCode + PhoneNumber.Value;
+            return SelectedCountry?.DialCode + PhoneNumber.Value;
         }
 
         /// <summary>
