@@ -203,6 +203,21 @@ namespace LoyaltyApp.Tests.App
 			phone.See("Email address is not valid.");
 			phone.Back();
 			phone.Type("[entry] :", "  " + email + " ");
+			// With the server out of reach the answer is empty: the connection page shows and the
+			// address stays.
+			try
+			{
+				ExchangeSetup.WeltaRioApiURL = "http://127.0.0.1:9/";
+				phone.Tap("Update email");
+				phone.See("Wooops!");
+				Assert.Null(phone.Crash);
+			}
+			finally
+			{
+				ExchangeSetup.WeltaRioApiURL = AppHarness.Api.Url;
+			}
+			phone.Tap("Refresh");
+			Pass(phone);
 			phone.Tap("Update email");
 			Pass(phone);
 			phone.See(email);

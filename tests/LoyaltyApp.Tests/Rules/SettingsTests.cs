@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
+using LoyaltyApp.Content.Base.Controls;
 using LoyaltyApp.Content.Settings;
 using LoyaltyApp.Infrastructure.Services.ExorLive;
 using LoyaltyApp.Infrastructure.Services.LoyaltyUserApp;
@@ -8,12 +9,14 @@ using LoyaltyApp.Infrastructure.Services.Models;
 using LoyaltyApp.Infrastructure.Session;
 using LoyaltyApp.Infrastructure.Session.Models;
 using TinyIoC;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LoyaltyApp.Tests.Rules
 {
 	/// <summary>
-	/// ExorLiveUserModel's token window and the change-email and change-password rules (issue 10).
+	/// ExorLiveUserModel's token window, the birthday picker and the change-email and change-password
+	/// rules (issue 10).
 	/// </summary>
 	public class SettingsTests
 	{
@@ -49,6 +52,18 @@ namespace LoyaltyApp.Tests.Rules
 			fetched.SetValue(model, DateTime.Now.AddMinutes(-30));
 			Assert.False(model.HasAccessToken);
 			Assert.Null(await model.GetAccessToken());
+		}
+
+		[Fact]
+		public void BirthdayPickerHidesNoDateAndShowsADateInItsOwnColour()
+		{
+			var picker = new CustomDatePicker { TextColor = Color.Black };
+			picker.NullableDate = null;
+			picker.NullableDate = null;
+			Assert.Equal(Color.White, picker.TextColor);
+			// As a binding does, past the property's setter.
+			picker.SetValue(CustomDatePicker.NullableDateProperty, new DateTime(1990, 4, 5));
+			Assert.Equal((Color.Black, new DateTime(1990, 4, 5)), (picker.TextColor, picker.Date));
 		}
 
 		[Fact]

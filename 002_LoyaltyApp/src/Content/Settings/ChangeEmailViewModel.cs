@@ -57,12 +57,12 @@ namespace LoyaltyApp.Content.Settings
                 var loyaltyUserAppService = TinyIoC.TinyIoCContainer.Current.Resolve<ILoyaltyUserAppService>();
                 var response = await loyaltyUserAppService.UpdateLoyaltyUserPersonalData(updateModel);
 
-                if (!response.Content.Success)
+                if (response?.Content?.Success == false)
                 {
                     // On failure the session keeps the old address and the page stays open.
                     ShowErrorToast(response.Content.Message);
                 }
-                else
+                else if (response?.Content != null)
                 {
                     // Runs only after the backend reports success, using the same model that was
                     // sent.
@@ -76,7 +76,7 @@ namespace LoyaltyApp.Content.Settings
                     }
                 }
 
-                // Reached on both outcomes, after any navigation.
+                // Reached on every outcome, a missing answer included, after any navigation.
                 WorkEnded();
             }
         }

@@ -29,8 +29,9 @@ namespace LoyaltyApp.Content.Base.Controls
         private Color _textColor = Color.Black;
 
         /// <summary>
-        /// With no date, the current text colour is saved and the text is shown in white. When a
-        /// date arrives, the saved colour comes back.
+        /// With no date, the current text colour is saved and the text is shown in white; a second
+        /// call with no date keeps the saved colour. When a date arrives, the saved colour comes
+        /// back.
         /// </summary>
         private void UpdateDate()
         {
@@ -41,7 +42,10 @@ namespace LoyaltyApp.Content.Base.Controls
             }
             else
             {
-                _textColor = TextColor;
+                if (TextColor != Color.White)
+                {
+                    _textColor = TextColor;
+                }
                 TextColor = Color.White;
             }
         }
@@ -65,6 +69,11 @@ namespace LoyaltyApp.Content.Base.Controls
                 // This also runs when UpdateDate sets Date. Setting an equal value raises no
                 // change, which stops the round trip.
                 NullableDate = Date;
+            }
+            else if (propertyName == nameof(NullableDate))
+            {
+                // Bindings set NullableDate without going through its setter.
+                UpdateDate();
             }
         }
     }
