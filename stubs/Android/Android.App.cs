@@ -132,24 +132,52 @@ namespace Android.App
         }
     }
 
+    /// <summary>
+    /// The system keeps a pending intent until it is cancelled, across the app's process: asked
+    /// again for the same request code and activity, it hands back the one it keeps, with its old
+    /// extras unless UpdateCurrent gives it the new ones. A OneShot one is cancelled once sent.
+    /// </summary>
     public sealed class PendingIntent
     {
-        readonly Intent _Intent;
+        static readonly List<PendingIntent> _Kept = new List<PendingIntent>();
 
-        PendingIntent(Intent intent)
+        readonly int _RequestCode;
+        readonly PendingIntentFlags _Flags;
+        Intent _Intent;
+
+        PendingIntent(int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            _Intent = intent;
+            (_RequestCode, _Intent, _Flags) = (requestCode, intent, flags);
         }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            lock (_Kept)
+            {
+                var kept = _Kept.Find(p => p._RequestCode == requestCode && p._Intent.Component == intent.Component);
+                if (kept == null)
+                    _Kept.Add(kept = new PendingIntent(requestCode, intent, flags));
+                else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+                    kept._Intent = intent;
+                return kept;
+            }
+        }
 
-        public void Send() => Activity.Start(_Intent);
+        public void Send()
+        {
+            if (_Flags.HasFlag(PendingIntentFlags.OneShot))
+                lock (_Kept)
+                    _Kept.Remove(this);
+            Activity.Start(_Intent);
+        }
     }
 
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000
+        OneShot = 0x40000000,
+        UpdateCurrent = 0x8000000,
+        Immutable = 0x4000000
     }
 
     public sealed class Notification

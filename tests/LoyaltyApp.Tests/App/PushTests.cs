@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Device;
+using LoyaltyApp.Infrastructure.Configuration;
 using LoyaltyApp.Infrastructure.Helpers;
 using LoyaltyApp.Infrastructure.Services.DependencyService.OpenUrl;
 using LoyaltyApp.Infrastructure.Session;
@@ -40,8 +41,40 @@ namespace LoyaltyApp.Tests.App
 		}
 
 		/// <summary>
-		/// In the background a push goes to the tray; opened, it reaches its page, also when the
-		/// app was killed (cold start).
+		/// Open on a push popup over a main page that is not the menu, or with the push's list not
+		/// loaded, opens nothing and does not crash the app.
+		/// </summary>
+		[Fact]
+		public void PushOpenWithoutItsPageOrItsListOpensNothing()
+		{
+			var phone = AppHarness.SignIn();
+			try
+			{
+				ExchangeSetup.WeltaRioApiURL = "http://127.0.0.1:9/";
+				phone.Push(Push(Items[1].Item1, Items[1].Item2));
+				phone.See("Type 2");
+				phone.Tap("Open");
+				phone.See("Wooops!");
+				Assert.Null(phone.Crash);
+
+				phone = Phone.Launch(phone.DataDir);
+				phone.See("Wooops!");
+				phone.Push(Push(Items[2].Item1, Items[2].Item2));
+				phone.See("Type 3");
+				phone.Tap("Open");
+				Assert.True(SpinWait.SpinUntil(() => !phone.Screen().Contains("--- popup ---"), 10000));
+				phone.See("Wooops!");
+				Assert.Null(phone.Crash);
+			}
+			finally
+			{
+				ExchangeSetup.WeltaRioApiURL = AppHarness.Api.Url;
+			}
+		}
+
+		/// <summary>
+		/// In the background a push goes to the tray, replacing an unopened one; opened, it reaches
+		/// its page, also when the app was killed (cold start).
 		/// </summary>
 		[Fact]
 		public void PushInTheBackgroundOpensFromTheTray()
@@ -51,6 +84,7 @@ namespace LoyaltyApp.Tests.App
 			foreach (var (type, guid, page) in Items)
 			{
 				phone.See("(home screen");
+				phone.Push("{\"title\":\"Hello\",\"message\":\"Bowling tonight\"}");
 				phone.Push(Push(type, guid));
 				phone.See("tray: Type " + type);
 				phone.Open();

@@ -62,8 +62,8 @@ namespace LoyaltyApp.Content.PunchCard
 
         public async Task GoToPunchCard(Guid punchCardGuid)
         {
-            // Expects PunchCards to be loaded. When no card has this guid, nothing is opened.
-            var punch = this.PunchCards.FirstOrDefault(x => x.LoyaltyAppPunchCard.PunchCardGuid == punchCardGuid);
+            // When no cards are loaded or no card has this guid, nothing is opened.
+            var punch = this.PunchCards?.FirstOrDefault(x => x.LoyaltyAppPunchCard.PunchCardGuid == punchCardGuid);
             if (punch != null)
             {
                 punch.OpenCommand.Execute(null);

@@ -78,7 +78,9 @@ namespace LoyaltyApp.Droid.Services
             foreach (var extra in notification.CustomData)            
                 intent.PutExtra(extra.Key, extra.Value);
 
-            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+            // The pending intent of an earlier, unopened message is reused; it takes this message's
+            // extras.
+            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             var notificationBuilder = new NotificationCompat.Builder(this, AppConstants.NotificationChannelName)
                 .SetContentTitle(notification.Title)

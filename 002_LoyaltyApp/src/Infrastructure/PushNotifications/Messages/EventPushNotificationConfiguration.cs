@@ -37,9 +37,8 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     if (!vm.IsWorking)
                     {
                         vm.IsWorking = true;
-                        // If the main page is not the app's MainPage, the conditional access
-                        // yields null and awaiting it throws.
-                        await (Application.Current.MainPage as LoyaltyApp.Content.Main.MainPage)?.GoToEventOrNews(viewModel.CommandParameter.EventGuid);
+                        // If the main page is not the app's MainPage, nothing is opened.
+                        await ((Application.Current.MainPage as LoyaltyApp.Content.Main.MainPage)?.GoToEventOrNews(viewModel.CommandParameter.EventGuid) ?? Task.CompletedTask);
 
                         // Closes the popup only after navigation has finished, so the user never
                         // sees an empty screen in between.

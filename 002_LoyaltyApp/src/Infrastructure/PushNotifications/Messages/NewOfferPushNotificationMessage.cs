@@ -51,7 +51,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     // once.
                     viewModel.IsWorking = true;
 
-                    await (Application.Current.MainPage as Content.Main.MainPage)?.GoToCommercial(args.CommandParameter.CommenrcialGuid);
+                    await ((Application.Current.MainPage as Content.Main.MainPage)?.GoToCommercial(args.CommandParameter.CommenrcialGuid) ?? Task.CompletedTask);
 
                     // Popups are closed only after the offer screen has been requested.
                     if (PopupNavigation.Instance.PopupStack.Count > 0)

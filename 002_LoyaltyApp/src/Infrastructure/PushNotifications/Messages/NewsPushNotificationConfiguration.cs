@@ -31,8 +31,8 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
 
                 if (bindingContext is PushNotificationPopupViewModel<NewsPushNotificationMessage> vm && !vm.IsWorking)
                 {
-                    // IsWorking is set once and never cleared, so popups are closed at most once
-                    // per popup.
+                    // IsWorking is set once and never cleared, so popups are closed and the news
+                    // opened at most once per popup.
                     vm.IsWorking = true;
 
                     // Here popups are closed before navigating, the reverse of the stamp-card and
@@ -41,9 +41,9 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     {
                         await Application.Current.MainPage.Navigation.PopAllPopupAsync();
                     }
-                }
 
-                await (Application.Current.MainPage as Content.Main.MainPage)?.GoToEventOrNews(args.CommandParameter.NewsGuid);
+                    await ((Application.Current.MainPage as Content.Main.MainPage)?.GoToEventOrNews(args.CommandParameter.NewsGuid) ?? Task.CompletedTask);
+                }
             }
         }
 

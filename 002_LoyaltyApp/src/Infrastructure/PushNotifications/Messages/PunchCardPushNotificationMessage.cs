@@ -52,7 +52,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     // navigate at most once.
                     vm.IsWorking = true;
 
-                    await (Application.Current.MainPage as Content.Main.MainPage)?.GoToPunchCard(args.CommandParameter.PunchCardGuid);
+                    await ((Application.Current.MainPage as Content.Main.MainPage)?.GoToPunchCard(args.CommandParameter.PunchCardGuid) ?? Task.CompletedTask);
 
                     // The card screen is awaited first, so the popup stays visible until
                     // navigation has run.
