@@ -15,7 +15,7 @@ namespace Android.Graphics
     /// </summary>
     public sealed class Bitmap
     {
-        readonly int[] _Pixels;
+        int[] _Pixels;
 
         internal Bitmap(int width, int height, int[] pixels)
         {
@@ -26,6 +26,11 @@ namespace Android.Graphics
 
         public int Width { get; }
         public int Height { get; }
+
+        /// <summary>
+        /// Frees the pixels; the bitmap can no longer be compressed.
+        /// </summary>
+        public void Recycle() => _Pixels = null;
 
         /// <summary>
         /// Writes the bitmap as a PNG (8-bit RGBA); PNG is lossless, so the quality is not used.

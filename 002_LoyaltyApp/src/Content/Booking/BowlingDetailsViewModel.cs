@@ -114,7 +114,8 @@ namespace LoyaltyApp.Content.Booking
             Players.Add(new PlayerModel
             {
                 Hint = string.Format(ResourceStrings.AddNamesPopupPage_HintPlayer, Players.Count + 1),
-                NameChanged = OnPlayerNameChanged
+                NameChanged = OnPlayerNameChanged,
+                BampersChanged = OnBampersChanged
             });
             // Players is changed in place rather than replaced, so the setter's notification does
             // not fire; it is raised here instead.
@@ -125,7 +126,6 @@ namespace LoyaltyApp.Content.Booking
         {
             WorkStart(ResourceStrings.AddNamesPopupPage_SavePlayers);
 
-            HasUnsavedChanges = false;
             // Rows with empty names are left out, so the server gets only named players.
             var players = GetAddedPlayers().Select(x => new Player
             {
@@ -140,7 +140,8 @@ namespace LoyaltyApp.Content.Booking
             if (result.Response?.IsSuccessStatusCode ?? false)
             {
                 // The callback and the pop run only on success. On failure the page stays open
-                // with its edits.
+                // with its edits, still unsaved.
+                HasUnsavedChanges = false;
                 _SaveAction?.Invoke(Lane, GetAddedPlayers());
                 if (Application.Current.MainPage is MainPage mainPage)
                 {

@@ -81,8 +81,7 @@ namespace LoyaltyApp.Content.Contacts
                     { };
                 }
 
-                // OpeningHours is only assigned when the department has entries, so with none it
-                // keeps its previous value (null on first load).
+                // With no entries for the department, OpeningHours is null, as on first load.
                 if (_SessionData.Department.SelectedDepartment.OpeningHours != null && _SessionData.Department.SelectedDepartment.OpeningHours.Any())
                     OpeningHours = _SessionData.Department.SelectedDepartment.OpeningHours.Select(d =>
                    {
@@ -93,6 +92,8 @@ namespace LoyaltyApp.Content.Contacts
                            Hours = d.Hours.Select(h => h.From.ToString(@"hh\:mm") + " - " + h.To.ToString(@"hh\:mm")).ToList()
                        };
                    }).ToList();
+                else
+                    OpeningHours = null;
 
                 // Collects every sub-module configuration whose SubModuleGuid matches
                 // HideOpeningHoursGuid across all module configurations; a null module list or

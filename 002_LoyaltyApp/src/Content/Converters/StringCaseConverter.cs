@@ -10,7 +10,7 @@ namespace LoyaltyApp.Content.Converters
         {
             // A null parameter falls back to upper case, and lowering it makes the matching
             // case-insensitive.
-            string type = (System.Convert.ToString(parameter) ?? "u").ToLower();
+            string type = System.Convert.ToString(parameter ?? "u").ToLower();
             if (type != null)
             {
                 switch (type)

@@ -45,6 +45,8 @@ namespace LoyaltyApp.Content.DynamicPage
             // Either the control's finish callback or the Navigated event ends the busy state that
             // Initialize started.
             webView.FinishNavigation = ViewModel.CompleteLoading;
+            // Removed first, so a page that appears again keeps one handler.
+            webView.Navigated -= WebView_Navigated;
             webView.Navigated += WebView_Navigated;
 		}
         

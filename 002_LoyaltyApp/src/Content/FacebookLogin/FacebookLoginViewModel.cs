@@ -165,7 +165,7 @@ namespace LoyaltyApp.Content.FacebookLogin
         {
             string requestUrl = (Environment.GetEnvironmentVariable("LOYALTYAPP_FACEBOOK_GRAPH_URL") ?? "https://graph.facebook.com/") + "v6.0/me/?fields=name,location,birthday,email,first_name,last_name,gender&access_token=" + accessToken;
 
-            HttpClient hc = new HttpClient();
+            using HttpClient hc = new HttpClient();
             try
             {
                 string response = await hc.GetStringAsync(requestUrl);

@@ -42,6 +42,8 @@ namespace LoyaltyApp.Droid.Barcodes
             var stream = new MemoryStream();
             // PNG is lossless, so Android ignores the quality value of 100.
             bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
+            // The PNG holds the code now, so the bitmap's pixels are freed at once.
+            bitmap.Recycle();
             // Rewinds the stream so the caller reads from the start. The caller owns the returned
             // stream and disposes it.
             stream.Position = 0;

@@ -13,10 +13,14 @@ namespace LoyaltyApp.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            var label = (MultiLineLabel)Element;
+            var label = Element as MultiLineLabel;
 
-            // SetLines makes the view exactly this many lines tall, not at most this many.
-            Control.SetLines(label.Lines);
+            // SetLines makes the view exactly this many lines tall, not at most this many. With no
+            // element (the label is detached), there is nothing to set.
+            if (label != null)
+            {
+                Control.SetLines(label.Lines);
+            }
 
             var multiLineLabel = e.NewElement as MultiLineLabel;
             // This runs after the base call, so a positive FontSizeSP overrides the Forms size and

@@ -12,23 +12,29 @@ namespace LoyaltyApp.Droid.Renderers
     /// </summary>
     public class LoyaltyContentPageRenderer : PageRenderer
     {
+        /// <summary>
+        /// Pages share the activity's window, so it keeps resizing while any of them is attached.
+        /// </summary>
+        private static int _AttachedPages;
 
         public LoyaltyContentPageRenderer(Context context) : base(context) { }
 
         /// <summary>
-        /// Pages resize above the keyboard while attached and go back to AdjustNothing on detach. A
-        /// context that isn't an Activity is skipped.
+        /// Pages resize above the keyboard while attached and go back to AdjustNothing when the last
+        /// one detaches. A context that isn't an Activity is skipped.
         /// </summary>
         protected override void OnAttachedToWindow()
         {
             base.OnAttachedToWindow();
+            _AttachedPages++;
             (Context as Activity)?.Window.SetSoftInputMode(Android.Views.SoftInput.AdjustResize);
         }
 
         protected override void OnDetachedFromWindow()
         {
             base.OnDetachedFromWindow();
-            (Context as Activity)?.Window.SetSoftInputMode(Android.Views.SoftInput.AdjustNothing);
+            if (--_AttachedPages == 0)
+                (Context as Activity)?.Window.SetSoftInputMode(Android.Views.SoftInput.AdjustNothing);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace LoyaltyApp.Droid.Services
 
                 Android.Gms.Analytics.Ecommerce.ProductAction action = new Android.Gms.Analytics.Ecommerce.ProductAction("purchase")
                     .SetTransactionId(transactionID)
-                    .SetTransactionRevenue(price)
+                    .SetTransactionRevenue(price * quantity)
                     .SetTransactionCouponCode(couponCode);
 
 

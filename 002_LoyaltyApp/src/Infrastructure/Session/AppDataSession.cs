@@ -77,6 +77,7 @@ namespace LoyaltyApp.Infrastructure.Session
         public async Task Initialize(ServerState state)
         {
             LoyaltyCheckinFlow = LoyaltyCheckinFlow.CheckinAfterPayment;
+            var setupReceived = false;
 
             // Everything is assigned inside the callback, so the properties are only filled if
             // GetSetup invokes it before its task completes.
@@ -84,6 +85,7 @@ namespace LoyaltyApp.Infrastructure.Session
             {
                 if (currentModel != null)
                 {
+                    setupReceived = true;
 
                     DefaultCountry = currentModel.DefaultCountry;
 
@@ -116,8 +118,7 @@ namespace LoyaltyApp.Infrastructure.Session
                         IsEnabled = currentModel.ExorLiveModel?.IsEnabled ?? false
                     };
 
-                    // A fresh setup object replaces the old one on each call, so the null check
-                    // after GetSetup shows whether any model arrived.
+                    // A fresh setup object replaces the old one on each call.
                     LoyaltyAppSetup = new Infrastructure.LoyaltyAppSetup.LoyaltyAppSetup();
 
                     LoyaltyAppSetup.Init(currentModel);
@@ -160,8 +161,8 @@ namespace LoyaltyApp.Infrastructure.Session
                 }
             });
 
-            // Set only by the callback, so null here means no setup model was received.
-            if (LoyaltyAppSetup == null)
+            // Set only by the callback, so false here means no setup model was received in this call.
+            if (!setupReceived)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(new Exception("LoyaltyAppSetup is empty"),
                     new Dictionary<string, string>
