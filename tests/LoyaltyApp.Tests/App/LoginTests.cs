@@ -283,34 +283,32 @@ namespace LoyaltyApp.Tests.App
 		[Fact]
 		public void ForgotPasswordSendsANewPasswordByEmailOrSmsAndResends()
 		{
-			var phone = Start();
-			ManualLogin(phone);
-			phone.Tap("Forgot password?");
-			Pass(phone);
-			phone.Tap("Email");
-			Pass(phone);
-			phone.Tap("SEND PASSWORD");
-			phone.See("Email address is required.");
-			phone.Back();
-			phone.Type("[entry] :", "bo@");
-			phone.Tap("SEND PASSWORD");
-			phone.See("Email address is not valid.");
-			phone.Back();
-			phone.Type("[entry] :", "bo@example.com");
-			phone.Tap("SEND PASSWORD");
-			phone.See("Check your email");
-			phone.See("bo@example.com");
-			var first = AppHarness.Api.LastSecret("bo@example.com");
-			phone.Tap("Resend");
-			Assert.True(SpinWait.SpinUntil(() => AppHarness.Api.LastSecret("bo@example.com") != first, TimeSpan.FromSeconds(10)));
-
 			// A default country that is not listed leaves the first one chosen.
 			EditStore(s => s.Setup["DefaultCountry"] = "Atlantis");
 			try
 			{
-				phone = Start();
+				var phone = Start();
 				ManualLogin(phone);
 				phone.Tap("Forgot password?");
+				Pass(phone);
+				phone.Tap("Email");
+				Pass(phone);
+				phone.Tap("SEND PASSWORD");
+				phone.See("Email address is required.");
+				phone.Back();
+				phone.Type("[entry] :", "bo@");
+				phone.Tap("SEND PASSWORD");
+				phone.See("Email address is not valid.");
+				phone.Back();
+				phone.Type("[entry] :", "bo@example.com");
+				phone.Tap("SEND PASSWORD");
+				phone.See("Check your email");
+				phone.See("bo@example.com");
+				var first = AppHarness.Api.LastSecret("bo@example.com");
+				phone.Tap("Resend");
+				Assert.True(SpinWait.SpinUntil(() => AppHarness.Api.LastSecret("bo@example.com") != first, TimeSpan.FromSeconds(10)));
+
+				phone.Back();
 				Pass(phone);
 				phone.Tap("Phone");
 				Pass(phone);
