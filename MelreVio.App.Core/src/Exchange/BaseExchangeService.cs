@@ -120,7 +120,7 @@ namespace MelreVio.App.Core.Exchange
 		#endregion
 		public virtual async Task<ExchangeResult<T>> Get<T>(string resource, object data = null, TimeSpan? timeoutOverride = null, System.Globalization.CultureInfo requestedCulture = null, int maxRetries = 0, List<Cookie> cookies = null)
 		{
-			using var bugger = new StopwatchDebugger(nameof(BaseExchangeService), nameof(Get), $"{BaseAddress}{resource}{GetQueryString(data)}");
+			using var debugger = new StopwatchDebugger(nameof(BaseExchangeService), nameof(Get), $"{BaseAddress}{resource}{GetQueryString(data)}");
 			// A relative URI only, so the HttpClient used must have a BaseAddress to send it.
 			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, resource + GetQueryString(data));
 			// The locale header must be set before HandleRequest clones the request, because the
@@ -130,31 +130,31 @@ namespace MelreVio.App.Core.Exchange
 			var result = await HandleRequest<T>(request, false, timeoutOverride, maxRetries,cookies);
 			if (result.Exception != null)
 			{
-				bugger.Log("Request EXCEPTION: " + result.Exception?.ToString());
+				debugger.Log("Request EXCEPTION: " + result.Exception?.ToString());
 			}
-			bugger.Log($"Request STATUSCODE: {result.Response?.StatusCode}");
+			debugger.Log($"Request STATUSCODE: {result.Response?.StatusCode}");
 			return result;
 		}
 
 		public virtual async Task<ExchangeResult<T>> PostAsParams<T>(string resource, object data = null, TimeSpan? timeoutOverride = null, System.Globalization.CultureInfo requestedCulture = null, int maxRetries = 0, List<Cookie> cookies = null)
 		{
-			using var bugger = new StopwatchDebugger(nameof(BaseExchangeService), nameof(PostAsParams), $"{BaseAddress}{resource}{GetQueryString(data)}");
+			using var debugger = new StopwatchDebugger(nameof(BaseExchangeService), nameof(PostAsParams), $"{BaseAddress}{resource}{GetQueryString(data)}");
 
 			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, resource + GetQueryString(data));
 			AddRequestedLocale(request, requestedCulture);
 			var result = await HandleRequest<T>(request, false, timeoutOverride, maxRetries, cookies);
 			if (result.Exception != null)
 			{
-				bugger.Log("STATUSCODE: " + result.Exception?.ToString());
+				debugger.Log("STATUSCODE: " + result.Exception?.ToString());
 			}
-			bugger.Log($"STATUSCODE: {result.Response?.StatusCode}");
+			debugger.Log($"STATUSCODE: {result.Response?.StatusCode}");
 
 			return result;
 		}
 
 		public virtual async Task<ExchangeResult<T>> Post<T>(string resource, object data = null, TimeSpan? timeoutOverride = null, System.Globalization.CultureInfo requestedCulture = null, int maxRetries = 0, List<Cookie> cookies = null)
 		{
-			using var bugger = new StopwatchDebugger(nameof(BaseExchangeService), nameof(Post), $"{BaseAddress}{resource}");
+			using var debugger = new StopwatchDebugger(nameof(BaseExchangeService), nameof(Post), $"{BaseAddress}{resource}");
 
 			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, resource);
 			AddRequestedLocale(request, requestedCulture);
@@ -165,9 +165,9 @@ namespace MelreVio.App.Core.Exchange
 			var result = await HandleRequest<T>(request, false,timeoutOverride, maxRetries, cookies);
 			if (result.Exception != null)
 			{
-				bugger.Log("STATUSCODE: " + result.Exception?.ToString());
+				debugger.Log("STATUSCODE: " + result.Exception?.ToString());
 			}
-			bugger.Log($"STATUSCODE: {result.Response?.StatusCode}");
+			debugger.Log($"STATUSCODE: {result.Response?.StatusCode}");
 
 			return result;
 		}
@@ -237,7 +237,7 @@ namespace MelreVio.App.Core.Exchange
 			clone.Content = request.Content;
 			clone.Version = request.Version;
 			foreach (KeyValuePair<string, object> prop in request.Properties)
-				((ICollection<KeyValuePair<string, object>>)clone.Properties).Add(prop);
+				clone.Properties.Add(prop);
 			foreach (KeyValuePair<string, IEnumerable<string>> header in request.Headers)
 				clone.Headers.TryAddWithoutValidation(header.Key, header.Value);
 			return clone;
