@@ -15,7 +15,7 @@ namespace MelreVio.App.Core.Extensions
 		/// </summary>
 		public static IEnumerable<T> AsRandom<T>(this IList<T> list)
 		{
-			int[] indexes = Enumerable.ToArray(Enumerable.Range(0, list.Count));
+			int[] indexes = Enumerable.Range(0, list.Count).ToArray();
 			var generator = new System.Random();
 			for (int i = 0; i < list.Count; ++i)
 			{

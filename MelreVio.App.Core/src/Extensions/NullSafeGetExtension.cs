@@ -23,7 +23,7 @@ namespace MelreVio.App.Core.Extensions
 		{
 			return
 				nullableObj != null
-				? (U?)propertyMember(nullableObj)
+				? propertyMember(nullableObj)
 				: default(U?);
 		}
 	}
