@@ -19,7 +19,7 @@ namespace LoyaltyApp.Content.Base.Controls
 
             // Caption and picker bind to this control, not the page's inherited context, so the
             // XAML's Text and SelectedDate bindings resolve here.
-            HiddenLabel.BindingContext = this;
+            CaptionLabel.BindingContext = this;
             CustomDatePicker.BindingContext = this;
         }
 
