@@ -32,7 +32,7 @@ namespace LoyaltyApp.Droid.Renderers
 					// Zero or less leaves the native letter spacing as it is.
 					if (entry.LetterSpacing > 0)
 					{
-						this.Control.LetterSpacing = (float)entry.LetterSpacing;
+						this.Control.LetterSpacing = entry.LetterSpacing;
 					}
 				}
 			}
