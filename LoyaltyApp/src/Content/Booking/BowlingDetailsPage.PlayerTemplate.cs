@@ -14,7 +14,7 @@ namespace LoyaltyApp.Content.Booking
     {
         /// <summary>
         /// Builds the visual tree for one player entry; every binding is relative to the item's
-        /// BindingContext, which must expose Hint, Name, ClearCommand and IsBampersOn.
+        /// BindingContext, which must expose Hint, Name, ClearCommand and IsBumpersOn.
         /// </summary>
         private View LoadDataTemplate()
         {
@@ -110,12 +110,12 @@ namespace LoyaltyApp.Content.Booking
 
             // Right-aligned in the star column so the yes/no text and switch sit at the card's far
             // edge while the caption stays at the start.
-            var bampersInfoBox = new StackLayout()
+            var bumpersInfoBox = new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.End
             };
-            Grid.SetColumn(bampersInfoBox, 1);
+            Grid.SetColumn(bumpersInfoBox, 1);
 
             var infoLabelOne = new Label()
             {
@@ -126,31 +126,31 @@ namespace LoyaltyApp.Content.Booking
                 FontSize = 16
             };
             // DataTrigger compares the bound value after converting the string "True" to the
-            // property's type, so a bool IsBampersOn matches here; this trigger swaps the label to
+            // property's type, so a bool IsBumpersOn matches here; this trigger swaps the label to
             // the "yes" text.
             infoLabelOne.Triggers.Add(new DataTrigger(typeof(Label))
             {
-                Binding = new Binding("IsBampersOn"),
+                Binding = new Binding("IsBumpersOn"),
                 Value = "True",
                 Setters = { new Setter { Property = Label.TextProperty, Value = ResourceStrings.AddNamesPopupPage_Yes } }
             });
-            // Restores the "no" text when IsBampersOn goes back to false, because the Text set in
+            // Restores the "no" text when IsBumpersOn goes back to false, because the Text set in
             // the initializer is not reapplied once the first trigger's setter is removed.
             infoLabelOne.Triggers.Add(new DataTrigger(typeof(Label))
             {
-                Binding = new Binding("IsBampersOn"),
+                Binding = new Binding("IsBumpersOn"),
                 Value = "False",
                 Setters = { new Setter { Property = Label.TextProperty, Value = ResourceStrings.AddNamesPopupPage_No } }
             });
-            bampersInfoBox.Children.Add(infoLabelOne);
+            bumpersInfoBox.Children.Add(infoLabelOne);
 
-            var bampersSwitch = new SfSwitch()
+            var bumpersSwitch = new SfSwitch()
             {
                 VisualType = VisualType.Custom
             };
             // Without a Mode, this binding uses SfSwitch's default binding mode for IsOn, which
-            // decides whether toggling writes back to IsBampersOn.
-            bampersSwitch.SetBinding(SfSwitch.IsOnProperty, new Binding("IsBampersOn"));
+            // decides whether toggling writes back to IsBumpersOn.
+            bumpersSwitch.SetBinding(SfSwitch.IsOnProperty, new Binding("IsBumpersOn"));
 
             // SfSwitch with VisualType.Custom takes its appearance from SwitchSettings set through
             // visual states; the group must be named "CommonStates" and the states "On" and "Off"
@@ -170,10 +170,10 @@ namespace LoyaltyApp.Content.Booking
 
             visualStateGroup.States.Add(offState);
 
-            VisualStateManager.GetVisualStateGroups(bampersSwitch).Add(visualStateGroup);
+            VisualStateManager.GetVisualStateGroups(bumpersSwitch).Add(visualStateGroup);
 
-            bampersInfoBox.Children.Add(bampersSwitch);
-            additionalBox.Children.Add(bampersInfoBox);
+            bumpersInfoBox.Children.Add(bumpersSwitch);
+            additionalBox.Children.Add(bumpersInfoBox);
 
             grid.Children.Add(additionalBox);
 

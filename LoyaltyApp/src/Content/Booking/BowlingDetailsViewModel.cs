@@ -48,10 +48,10 @@ namespace LoyaltyApp.Content.Booking
                     Players.Add(new PlayerModel
                     {
                         Name = playerConfig.Players[i].Name,
-                        IsBampersOn = playerConfig.Players[i].Bumpers,
+                        IsBumpersOn = playerConfig.Players[i].Bumpers,
                         Hint = string.Format(ResourceStrings.AddNamesPopupPage_HintPlayer, (i + 1)),
                         NameChanged = OnPlayerNameChanged,
-                        BampersChanged = OnBampersChanged
+                        BumpersChanged = OnBumpersChanged
                     });
                 }
             }
@@ -61,7 +61,7 @@ namespace LoyaltyApp.Content.Booking
                 {
                     Hint = string.Format(ResourceStrings.AddNamesPopupPage_HintPlayer, 1),
                     NameChanged = OnPlayerNameChanged,
-                    BampersChanged = OnBampersChanged
+                    BumpersChanged = OnBumpersChanged
                 });
             }
 
@@ -115,7 +115,7 @@ namespace LoyaltyApp.Content.Booking
             {
                 Hint = string.Format(ResourceStrings.AddNamesPopupPage_HintPlayer, Players.Count + 1),
                 NameChanged = OnPlayerNameChanged,
-                BampersChanged = OnBampersChanged
+                BumpersChanged = OnBumpersChanged
             });
             // Players is changed in place rather than replaced, so the setter's notification does
             // not fire; it is raised here instead.
@@ -131,7 +131,7 @@ namespace LoyaltyApp.Content.Booking
             {
                 LaneId = Lane.Id,
                 Name = x.Name,
-                Bumpers = x.IsBampersOn,
+                Bumpers = x.IsBumpersOn,
             }).ToList();
 
             var result = await TinyIoCContainer.Current.Resolve<IPlayerService>()
@@ -171,7 +171,7 @@ namespace LoyaltyApp.Content.Booking
             HasUnsavedChanges = true;
         }
 
-        public void OnBampersChanged()
+        public void OnBumpersChanged()
         {
             HasUnsavedChanges = true;
         }

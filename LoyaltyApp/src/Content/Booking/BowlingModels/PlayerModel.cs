@@ -13,7 +13,7 @@ namespace LoyaltyApp.Content.Booking.BowlingModels
 
         private string _Name;
         private string _Hint;
-        private bool _IsBampersOn;
+        private bool _IsBumpersOn;
 
         #endregion
 
@@ -51,25 +51,25 @@ namespace LoyaltyApp.Content.Booking.BowlingModels
                 SetField(ref _Hint, value);
             }
         }
-        public bool IsBampersOn
+        public bool IsBumpersOn
         {
             get
             {
-                return _IsBampersOn;
+                return _IsBumpersOn;
             }
 
             set
             {
-                // BampersChanged fires only on an actual toggle, not on re-assigning the same
+                // BumpersChanged fires only on an actual toggle, not on re-assigning the same
                 // value.
-                SetField(ref _IsBampersOn, value).OnChange(() =>
+                SetField(ref _IsBumpersOn, value).OnChange(() =>
                 {
-                    BampersChanged?.Invoke();
+                    BumpersChanged?.Invoke();
                 });
             }
         }
 
-        public Action BampersChanged { get; set; }
+        public Action BumpersChanged { get; set; }
 
         #endregion
 
