@@ -11,7 +11,7 @@ namespace LoyaltyApp.Content.Booking
 {
     public class CreateBookingPageViewModel : ContentPageViewModelBase
     {
-        private SiteUrlConfiguration _SiteUrlConfigurations;
+        private SiteUrlConfiguration _SiteUrlConfiguration;
         private string _WebLink;
 
         public CreateBookingPageViewModel()
@@ -19,11 +19,11 @@ namespace LoyaltyApp.Content.Booking
             var sessionData = TinyIoCContainer.Current.Resolve<Infrastructure.Session.ISessionData>();
             // SingleOrDefault gives null when no OnlineBooking entry exists. The link is then just
             // the user's Guid text, or empty without a user.
-            _SiteUrlConfigurations = sessionData.Department.SelectedDepartment.SiteUrlConfigurations
+            _SiteUrlConfiguration = sessionData.Department.SelectedDepartment.SiteUrlConfigurations
                 ?.SingleOrDefault(x => x.SiteType == SiteTypeEnum.OnlineBooking);
 
             // The current user's Guid is appended straight onto the start URL.
-            WebLink = _SiteUrlConfigurations?.StartUrl + sessionData.Account?.CurrentUser?.Guid;
+            WebLink = _SiteUrlConfiguration?.StartUrl + sessionData.Account?.CurrentUser?.Guid;
         }
 
         public string WebLink
@@ -35,8 +35,8 @@ namespace LoyaltyApp.Content.Booking
         public async Task NavigatedAsync(string url)
         {
             // Only an exact match with a non-empty end URL closes the page, going back one page.
-            if (!string.IsNullOrEmpty(_SiteUrlConfigurations?.EndtUrl)
-                && _SiteUrlConfigurations.EndtUrl == url)
+            if (!string.IsNullOrEmpty(_SiteUrlConfiguration?.EndtUrl)
+                && _SiteUrlConfiguration.EndtUrl == url)
             {
                 await AppNavigation.Back(Application.Current.MainPage.Navigation, 1);
             }
