@@ -43,8 +43,7 @@ namespace LoyaltyApp.Content.Commercial
               }).ToList();
           }
 
-          var theCommercials = Commercials;
-          IsWarningMessageVisible = theCommercials == null || !theCommercials.Any();
+          IsWarningMessageVisible = Commercials == null || !Commercials.Any();
 
         });
 
