@@ -20,7 +20,7 @@ namespace LoyaltyApp.Content.Booking
         {
             var root = new Grid();
 
-            var stack = new SfBorder()
+            var border = new SfBorder()
             {
                 Margin = new Thickness(10, 5, 10, 5),
                 HasShadow = true,
@@ -63,11 +63,11 @@ namespace LoyaltyApp.Content.Booking
                 WidthRequest = 22,
             };
 
-            var imgClearCommand = new TapGestureRecognizer();
+            var imgClearTap = new TapGestureRecognizer();
             // Tapping the clear icon runs the item's ClearCommand; nothing else here clears the
             // text.
-            imgClearCommand.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ClearCommand"));
-            imgClear.GestureRecognizers.Add(imgClearCommand);
+            imgClearTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ClearCommand"));
+            imgClear.GestureRecognizers.Add(imgClearTap);
 
             input.TrailingView = imgClear;
 
@@ -177,11 +177,11 @@ namespace LoyaltyApp.Content.Booking
 
             grid.Children.Add(additionalBox);
 
-            stack.Content = grid;
+            border.Content = grid;
 
             // The outer Grid wraps the border so the border's margin spaces cards apart inside the
             // list cell.
-            root.Children.Add(stack);
+            root.Children.Add(border);
 
             return root;
         }
