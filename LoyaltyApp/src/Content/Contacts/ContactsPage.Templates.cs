@@ -41,7 +41,7 @@ namespace LoyaltyApp.Content.Contacts {
 
 				var dayNameLabel = new CustomLabel ();
 				dayNameLabel.SetBinding (Label.TextProperty, "DayName");
-				dayNameLabel.TextColor = Color.FromRgb (27, 31, 56);
+				dayNameLabel.TextColor = HeaderTextColor;
 				dayNameLabel.SetValue (CustomLabel.FontSizeSPProperty, 17);
 				// The cast fails if the resource is not a string.
 				dayNameLabel.FontFamily = (string)FindStaticResource ("MediumFontFamily");
