@@ -27,7 +27,7 @@ namespace LoyaltyApp
         /// <summary>
         /// A navigation from a notification that started the app; run once the main page shows.
         /// </summary>
-        public static Action AfterInitialiazaitionAction { get; set; }
+        public static Action AfterInitializationAction { get; set; }
 
         public App()
         {

@@ -54,12 +54,12 @@ namespace LoyaltyApp.Content
 				if (userFromSessionExists)
 				{
 					Application.Current.MainPage = new MainPage();
-					App.AfterInitialiazaitionAction?.Invoke();
+					App.AfterInitializationAction?.Invoke();
 				}
 				else if (sessionData.AppData.AllowAnonymous)
 				{
 					Application.Current.MainPage = new MainPage();
-					App.AfterInitialiazaitionAction?.Invoke();
+					App.AfterInitializationAction?.Invoke();
 				}
 				else
 					AppNavigation.ShowLoginPage();

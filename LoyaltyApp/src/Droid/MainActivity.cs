@@ -40,7 +40,7 @@ namespace LoyaltyApp.Droid
             // A tap that started the app waits until loading has set up the push service.
             var intent = Intent;
             if (intent?.Extras != null)
-                App.AfterInitialiazaitionAction = () => NotificationOpened(intent);
+                App.AfterInitializationAction = () => NotificationOpened(intent);
         }
 
         protected override void OnNewIntent(Intent intent)

@@ -34,7 +34,7 @@ namespace LoyaltyApp.Tests.App
 		{
 			ExchangeSetup.WeltaRioApiURL = Api.Url;
 			// A launch is a new process on a phone: nothing is pending from an earlier one.
-			LoyaltyApp.App.AfterInitialiazaitionAction = null;
+			LoyaltyApp.App.AfterInitializationAction = null;
 			return Phone.Launch(dataDir ?? Path.Combine(Path.GetTempPath(), "loyaltyapp-" + Guid.NewGuid().ToString("N")));
 		}
 

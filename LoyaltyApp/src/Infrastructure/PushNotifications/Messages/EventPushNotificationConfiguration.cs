@@ -107,7 +107,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     {
                         //If the user launch app via push notifications, main page - will be not initialized at this point.
                         //Because of this, we will use stage initialization action to handle this process.
-                        App.AfterInitialiazaitionAction = async () =>
+                        App.AfterInitializationAction = async () =>
                         {
                             await((Application.Current.MainPage as LoyaltyApp.Content.Main.MainPage)).GoToEventOrNews(message.EventGuid);
                         };

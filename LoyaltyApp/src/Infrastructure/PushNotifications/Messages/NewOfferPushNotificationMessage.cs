@@ -103,7 +103,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     CustomDebug.WriteLine("Opened", "PushNotificationsServiceConfiguration", "OnNewOfferMessageProcess");
                     
                     // A tap that cold-starts the app arrives before MainPage exists, so navigation
-                    // is queued in App.AfterInitialiazaitionAction. Only one action is kept; a
+                    // is queued in App.AfterInitializationAction. Only one action is kept; a
                     // later tap replaces it.
                     if (Application.Current.MainPage is Content.Main.MainPage mainPage)
                     {
@@ -111,7 +111,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     }
                     else
                     {
-                        App.AfterInitialiazaitionAction =
+                        App.AfterInitializationAction =
                             async () => await (Application.Current.MainPage as Content.Main.MainPage)?.GoToCommercial(message.CommenrcialGuid);
                     }
 

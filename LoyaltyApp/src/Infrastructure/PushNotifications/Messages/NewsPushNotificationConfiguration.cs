@@ -94,7 +94,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     }
                     else if (Application.Current.MainPage is Content.LoadingPage)
                     {
-                        App.AfterInitialiazaitionAction =
+                        App.AfterInitializationAction =
                             async () => await (Application.Current.MainPage as Content.Main.MainPage).GoToEventOrNews(message.NewsGuid);
                     }
 

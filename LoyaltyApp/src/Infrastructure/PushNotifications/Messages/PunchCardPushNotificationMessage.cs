@@ -116,7 +116,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     }
                     else
                     {
-                        App.AfterInitialiazaitionAction =
+                        App.AfterInitializationAction =
                             async () => await (Application.Current.MainPage as Content.Main.MainPage)?.GoToPunchCard(message.PunchCardGuid);
                     }
 
