@@ -18,15 +18,15 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
     {
         public NewOfferPushNotificationMessage(OSNotification notification) : base(notification)
         {
-            // If the key is absent, CommenrcialGuid keeps its default value. A value that is not a
+            // If the key is absent, CommercialGuid keeps its default value. A value that is not a
             // GUID string makes the Guid constructor throw FormatException.
             if (notification.CustomData.ContainsKey("Guid"))
             {
-                CommenrcialGuid = new Guid(notification.CustomData["Guid"]);
+                CommercialGuid = new Guid(notification.CustomData["Guid"]);
             }
         }
 
-        public Guid CommenrcialGuid { get; }
+        public Guid CommercialGuid { get; }
     }
 
     public class NewOfferPushNotificationConfiguration : BasePushNotificationConfiguration<NewOfferPushNotificationMessage>
@@ -51,7 +51,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     // once.
                     viewModel.IsWorking = true;
 
-                    await ((Application.Current.MainPage as Content.Main.MainPage)?.GoToCommercial(args.CommandParameter.CommenrcialGuid) ?? Task.CompletedTask);
+                    await ((Application.Current.MainPage as Content.Main.MainPage)?.GoToCommercial(args.CommandParameter.CommercialGuid) ?? Task.CompletedTask);
 
                     // Popups are closed only after the offer screen has been requested.
                     if (PopupNavigation.Instance.PopupStack.Count > 0)
@@ -107,12 +107,12 @@ namespace LoyaltyApp.Infrastructure.PushNotifications.Messages
                     // later tap replaces it.
                     if (Application.Current.MainPage is Content.Main.MainPage mainPage)
                     {
-                        await mainPage.GoToCommercial(message.CommenrcialGuid);
+                        await mainPage.GoToCommercial(message.CommercialGuid);
                     }
                     else
                     {
                         App.AfterInitializationAction =
-                            async () => await (Application.Current.MainPage as Content.Main.MainPage)?.GoToCommercial(message.CommenrcialGuid);
+                            async () => await (Application.Current.MainPage as Content.Main.MainPage)?.GoToCommercial(message.CommercialGuid);
                     }
 
                     break;
