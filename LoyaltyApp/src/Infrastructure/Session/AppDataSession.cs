@@ -183,10 +183,10 @@ namespace LoyaltyApp.Infrastructure.Session
         {
             get
             {
-                var fQAModuleIdentifier = EnumHelper.GetAttributeOfType<Content.Main.ModuleIdentifierAttribute>(Content.Main.ModuleType.NewsAndEvents).Identifier;
+                var newsAndEventsModuleIdentifier = EnumHelper.GetAttributeOfType<Content.Main.ModuleIdentifierAttribute>(Content.Main.ModuleType.NewsAndEvents).Identifier;
                 var aboutUsModuleIdentifier = EnumHelper.GetAttributeOfType<Content.Main.ModuleIdentifierAttribute>(Content.Main.ModuleType.AboutUs).Identifier;
 
-                var hasVisibleModule = this.ModuleExists(new List<Guid> { fQAModuleIdentifier, aboutUsModuleIdentifier });
+                var hasVisibleModule = this.ModuleExists(new List<Guid> { newsAndEventsModuleIdentifier, aboutUsModuleIdentifier });
 
                 // Collects the identifier of every built-in module type; a configured module
                 // outside this list counts as a custom page.
@@ -206,12 +206,10 @@ namespace LoyaltyApp.Infrastructure.Session
         {
             get
             {
-                var fQAModuleIdentifier = EnumHelper.GetAttributeOfType<Content.Main.ModuleIdentifierAttribute>(Content.Main.ModuleType.OffersAndDeals).Identifier;
+                var offersAndDealsModuleIdentifier = EnumHelper.GetAttributeOfType<Content.Main.ModuleIdentifierAttribute>(Content.Main.ModuleType.OffersAndDeals).Identifier;
                 var aboutUsModuleIdentifier = EnumHelper.GetAttributeOfType<Content.Main.ModuleIdentifierAttribute>(Content.Main.ModuleType.AboutUs).Identifier;
 
-                var hasVisibleModule = this.ModuleExists(new List<Guid> { fQAModuleIdentifier, aboutUsModuleIdentifier });
-
-                return hasVisibleModule;
+                return this.ModuleExists(new List<Guid> { offersAndDealsModuleIdentifier, aboutUsModuleIdentifier });
             }
         }
 
@@ -220,14 +218,14 @@ namespace LoyaltyApp.Infrastructure.Session
         /// </summary>
         private bool ModuleExists(List<Guid> moduleGuids)
         {
-            var modulesLoyaltyAppModule = this.LoyaltyAppModuleConfigurations;
+            var moduleConfigurations = this.LoyaltyAppModuleConfigurations;
 
-            if (modulesLoyaltyAppModule == null)
+            if (moduleConfigurations == null)
             {
                 return false;
             }
 
-            return modulesLoyaltyAppModule.Any(x => moduleGuids.Contains(x.Guid));
+            return moduleConfigurations.Any(x => moduleGuids.Contains(x.Guid));
         }
     }
 }
