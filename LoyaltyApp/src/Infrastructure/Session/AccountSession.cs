@@ -70,10 +70,10 @@ namespace LoyaltyApp.Infrastructure.Session
 
         public async Task<bool> SignIn()
         {
-            var uri = TinyIoCContainer.Current.Resolve<ICacheService>().RefreshTokenCookie;
-            if (uri != null)
+            var refreshTokenCookie = TinyIoCContainer.Current.Resolve<ICacheService>().RefreshTokenCookie;
+            if (refreshTokenCookie != null)
             {
-                var response = await TinyIoCContainer.Current.Resolve<IAccountService>().RefreshToken(uri.Value);
+                var response = await TinyIoCContainer.Current.Resolve<IAccountService>().RefreshToken(refreshTokenCookie.Value);
                 
                 // A null response or null Content means the refresh token no longer works.
                 // Clearing the cookies makes IsUserStoredInSession false afterwards.
