@@ -29,24 +29,24 @@ namespace LoyaltyApp.Infrastructure.Validations
             foreach (var validationProperty in _ValidationProperties)
             {
                 var value = validationProperty.GetValue(this);
-                var typedValue = value.GetType();
+                var valueType = value.GetType();
 
                 // Every field is validated even after a failure, so each one gets its own
                 // validation state.
-                if ((bool)typedValue.GetMethod("GetValidationResult").Invoke(value, null) == false)
+                if ((bool)valueType.GetMethod("GetValidationResult").Invoke(value, null) == false)
                 {
                     isValid = false;
 
                     // Stops reading values once any field is found non-blank.
                     if (!hasValue)
                     {
-                        var valueText = GetPropertyValue(typedValue, value, "Value");
+                        var valueText = GetPropertyValue(valueType, value, "Value");
                         hasValue = valueText != null && valueText.ToString() != string.Empty;
                     }
 
                     // Keeps the first failing field's error text, in reflection order.
                     if (string.IsNullOrEmpty(errorText))
-                        errorText = (string)GetPropertyValue(typedValue, value, "ErrorText");
+                        errorText = (string)GetPropertyValue(valueType, value, "ErrorText");
                 }
                 else
                 {
