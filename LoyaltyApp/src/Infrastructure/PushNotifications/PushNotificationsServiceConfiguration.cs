@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using LoyaltyApp.Infrastructure.PushNotifications.Messages;
 using TinyIoC;
 
@@ -58,7 +57,7 @@ namespace LoyaltyApp.Infrastructure.PushNotifications
                 TinyIoCContainer.Current.Resolve<EventPushNotificationConfiguration>(),
                 TinyIoCContainer.Current.Resolve<NewsPushNotificationConfiguration>()                
 
-            }.ToList();
+            };
         }       
     }
 }

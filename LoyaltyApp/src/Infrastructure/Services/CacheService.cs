@@ -98,8 +98,7 @@ namespace LoyaltyApp.Infrastructure.Services {
         /// </summary>
         public async Task<T> GetCacheOrServiceValue<T>(string cacheKey, Func<Task<ExchangeResult<T>>> serviceMethodCall, TimeSpan expiration) {
             if ((await Cache.Value.GetAllKeys()).Contains(cacheKey)) {
-                var cachedValue = await Cache.Value.GetObject<T>(cacheKey);
-                return cachedValue;
+                return await Cache.Value.GetObject<T>(cacheKey);
             } else {
                 var resultValue = await serviceMethodCall();
                 if (resultValue.Content != null) {

@@ -122,8 +122,7 @@ namespace LoyaltyApp.Infrastructure.Services.Account
 
         public async Task<ExchangeResult<RefreshTokenResult>> RefreshToken(string refreshToken)
         {
-            var result = await _ExchangeService.PostAsParams<RefreshTokenResult>($"{GetBaseResource()}/RefreshToken", new { refreshToken, });
-            return result;
+            return await _ExchangeService.PostAsParams<RefreshTokenResult>($"{GetBaseResource()}/RefreshToken", new { refreshToken, });
         }
 
         /// <summary>
