@@ -61,11 +61,11 @@ namespace LoyaltyApp.Infrastructure.Services
                     cookies = HandleUserIdentifierCookie(cookies);
                     return await base.Get<T>(resource, data, timeoutOverride, requestedCulture, maxRetries, cookies);
                 }
-                catch (Exception ignored)
+                catch (Exception ex)
                 {
                     // Any exception, network or deserialization, is reported to App Center and
                     // swallowed, so callers must check Content for default instead of catching.
-                    Crashes.TrackError(ignored);
+                    Crashes.TrackError(ex);
                     return EmptyResult<T>();
                 }
             }
@@ -84,9 +84,9 @@ namespace LoyaltyApp.Infrastructure.Services
                     cookies = HandleUserIdentifierCookie(cookies);
                     return await base.Post<T>(resource, data, timeoutOverride, requestedCulture, maxRetries, cookies);
                 }
-                catch (Exception ignored)
+                catch (Exception ex)
                 {
-                    Crashes.TrackError(ignored);
+                    Crashes.TrackError(ex);
                     return EmptyResult<T>();
                 }
             }
@@ -104,9 +104,9 @@ namespace LoyaltyApp.Infrastructure.Services
                     cookies = HandleUserIdentifierCookie(cookies);
                     return await base.PostAsParams<T>(resource, data, timeoutOverride, requestedCulture, maxRetries, cookies);
                 }
-                catch (Exception ignored)
+                catch (Exception ex)
                 {
-                    Crashes.TrackError(ignored);
+                    Crashes.TrackError(ex);
                     return EmptyResult<T>();
                 }
             }
