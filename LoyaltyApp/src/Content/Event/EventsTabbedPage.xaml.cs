@@ -20,7 +20,7 @@ namespace LoyaltyApp.Content.Event
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventsTabbedPage : TabbedPage, IPageNotification
     {
-        private bool _IsItitialized;
+        private bool _IsInitialized;
         private EventsTabbedViewModel _ViewModel;
         public EventsTabbedViewModel ViewModel { get { return _ViewModel; } set { BindingContext = _ViewModel = value; } }
         public EventsTabbedPage()
@@ -35,13 +35,13 @@ namespace LoyaltyApp.Content.Event
             base.OnAppearing();
             // The first load runs once per page instance; later appearances reuse the lists and do
             // not refresh them.
-            if (!_IsItitialized)
+            if (!_IsInitialized)
             {
                 await ViewModel.Initialize(false);
                 // The news page gets the view model only after the first load, so its bindings see
                 // filled lists rather than nulls.
                 NewsPage.BindingContext = ViewModel;
-                _IsItitialized = true;
+                _IsInitialized = true;
             }
         }
         public async Task GoToItem(Guid guid)
