@@ -157,7 +157,7 @@ namespace LoyaltyApp.Content.Event
         public System.Windows.Input.ICommand EventSelectedCommand { get { return new Command(OnEventSelected); } }
         private async void OnEventSelected()
         {
-            if ((Application.Current.MainPage as MainPage) is MainPage mainPage)
+            if (Application.Current.MainPage is MainPage mainPage)
             {
                 await ((NavigationPage)mainPage.Detail).PushAsync(new EventPage(SelectedEvent));
             }
@@ -240,7 +240,7 @@ namespace LoyaltyApp.Content.Event
 
         public async void OnOpen()
         {
-            if ((Application.Current.MainPage as MainPage) is MainPage mainPage)
+            if (Application.Current.MainPage is MainPage mainPage)
             {
                 await ((NavigationPage)mainPage.Detail).PushAsync(new NewsPage(this));
             }
