@@ -75,7 +75,7 @@ namespace LoyaltyApp.Content.MobileVerification
             get => _VerificationCode;
         }
         public ICommand SendCommand => new Command(OnSend);
-        public ICommand ResendCommand => new Command(OnSendPassword);
+        public ICommand ResendCommand => new Command(OnSendCode);
 
         public MobileVerificationViewModel(ISessionData sessionData, MobileVerificationPageType verificationType)
         {
@@ -160,7 +160,7 @@ namespace LoyaltyApp.Content.MobileVerification
             {
                 if (!IsCodeSent)
                 {
-                    OnSendPassword();
+                    OnSendCode();
                 }
                 else
                 {
@@ -228,7 +228,7 @@ namespace LoyaltyApp.Content.MobileVerification
             }
         }
 
-        private async void OnSendPassword()
+        private async void OnSendCode()
         {
             WorkStart(ResourceStrings.PhoneNumberVerification_SendingCode);
 
