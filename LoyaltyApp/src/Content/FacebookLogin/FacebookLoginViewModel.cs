@@ -36,7 +36,7 @@ namespace LoyaltyApp.Content.FacebookLogin
         {
             _SessionData = sessionData;
             string appId = _SessionData.AppData.FacebookModel.ApplicationId;
-            Source = $"https://www.facebook.com/v6.0/dialog/oauth?client_id={ appId}&redirect_uri=https://www.facebook.com/connect/login_success.html&response_type=token&scope=email,user_birthday,user_gender,user_location";
+            Source = $"https://www.facebook.com/v6.0/dialog/oauth?client_id={ appId}&redirect_uri={SUCCESS_URL}&response_type=token&scope=email,user_birthday,user_gender,user_location";
 
         }
 
@@ -128,7 +128,7 @@ namespace LoyaltyApp.Content.FacebookLogin
         {
             if (url.Contains("access_token"))
             {
-                string t = url.Replace("https://www.facebook.com/connect/login_success.html#access_token=", "");
+                string t = url.Replace(SUCCESS_URL + "#access_token=", "");
                 if (t.Contains("&expires_in="))
                     t = t.Remove(t.IndexOf("&expires_in="));
                 if (t.Contains("&data_access_expiration_time="))
@@ -146,7 +146,7 @@ namespace LoyaltyApp.Content.FacebookLogin
         {
             if (url.Contains("error="))
             {
-                string t = url.Replace("https://www.facebook.com/connect/login_success.html?error=", "");
+                string t = url.Replace(SUCCESS_URL + "?error=", "");
                 if (t.Contains("&error_reason="))
                     t = t.Remove(t.IndexOf("&error_reason="));
                 if (t.Contains("&error_description="))
