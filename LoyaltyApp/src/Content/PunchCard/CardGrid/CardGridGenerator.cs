@@ -170,9 +170,9 @@ namespace LoyaltyApp.Content.PunchCard.CardGrid
 
             // Icon column width in pixels, e.g. a 1080 screen gives 1080 * 48 / 366, about 141.6,
             // which becomes each stamp row's height so stamps stay square.
-            var firstColumnWidth = totalWidth * iconWidthPercentage;
+            var iconColumnWidth = totalWidth * iconWidthPercentage;
 
-            gridRowConfig.RowHeight = firstColumnWidth;
+            gridRowConfig.RowHeight = iconColumnWidth;
 
             return dictionary;
         }
@@ -224,13 +224,13 @@ namespace LoyaltyApp.Content.PunchCard.CardGrid
             // In punch mode the reward slot ignores the used state: it is orange when gifts are
             // enabled and gray otherwise. The fill image never receives isGiftEnabled, so its
             // reward slot is always gray.
-            var isStampUsed = 
+            var stampColor = 
                 cardMode == CardMode.Punch && isLastStamp
                 ? isGiftEnabled ? OrangeColor : notUsedColor
                 : isUsed ? usedColor : notUsedColor;
 
             // The -5 margin lets the circle images spill past their cell.
-            return GetImageView(source, isStampUsed, -5, rowHeight, rowHeight);
+            return GetImageView(source, stampColor, -5, rowHeight, rowHeight);
         }
 
         private View GetLastStampView(CardMode cardMode, string stampImageSource, bool isStampUsed, bool isPreviousStampUsed, int numberOfStamp)
@@ -254,7 +254,7 @@ namespace LoyaltyApp.Content.PunchCard.CardGrid
                ? GetStampLabel(numberOfStamp)
                : GetImageView(stampImageSource, MainColor, 0, 28, 28);
 
-        private ImageView GetImageView(string source, Color foreground, double uniformSize = 0, double width = 28, double height = 28)
+        private ImageView GetImageView(string source, Color foreground, double margin = 0, double width = 28, double height = 28)
         {
             var imageView = new ImageView
             {
@@ -264,7 +264,7 @@ namespace LoyaltyApp.Content.PunchCard.CardGrid
             imageView.WidthRequest = width;
             imageView.HeightRequest = height;
             imageView.Foreground = foreground;
-            imageView.Margin = new Thickness(uniformSize);
+            imageView.Margin = new Thickness(margin);
 
             return imageView;
         }
