@@ -21,9 +21,8 @@ namespace LoyaltyApp.Content.PunchCard
 
         private void GeneratePunchCardView()
         {
-            var bindProp = BindingContext;
             // Any other binding context, including null, leaves the tile without a stamp grid.
-            if (bindProp is PunchCardItemViewModel punchCardItem)
+            if (BindingContext is PunchCardItemViewModel punchCardItem)
             {
                 var gridConfig = new GridRowConfig()
                 {

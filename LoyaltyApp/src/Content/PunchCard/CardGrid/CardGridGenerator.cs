@@ -122,14 +122,12 @@ namespace LoyaltyApp.Content.PunchCard.CardGrid
 
         private Image GetRowBackgroundImage(string source)
         {
-            var image = new Image
+            return new Image
             {
                 Source = source,
                 HorizontalOptions = LayoutOptions.Fill,
                 Aspect = Aspect.AspectFill
             };
-
-            return image;
         }
 
         private int GetRowsCount(int numberOfStamps, int rowStampsCount)
