@@ -30,15 +30,15 @@ namespace LoyaltyApp.Content.PunchCard
             InitializeComponent();
 
             // Set Height Designs
-            TopRectangleLayout.HeightRequest = (double)(App.ScreenHeight / 4);
-            CardContainerGrid.Margin = new Thickness(0, (double)(App.ScreenHeight / 16), 0, 0);
+            TopRectangleLayout.HeightRequest = App.ScreenHeight / 4;
+            CardContainerGrid.Margin = new Thickness(0, App.ScreenHeight / 16, 0, 0);
 
-            LogoImage.HeightRequest = (double)(App.ScreenHeight / 7);
-            LogoImage.WidthRequest = (double)(App.ScreenHeight / 7);
-            LogoImage.Margin = new Thickness(0, (double)(App.ScreenHeight / 60), 0, 0);
+            LogoImage.HeightRequest = App.ScreenHeight / 7;
+            LogoImage.WidthRequest = App.ScreenHeight / 7;
+            LogoImage.Margin = new Thickness(0, App.ScreenHeight / 60, 0, 0);
 
-            ButtonStackLayout.Margin = new Thickness(0, 0, 0, (double)(App.ScreenHeight / 50));
-            ActionButton.HeightRequest = (double)(App.ScreenHeight / 11);
+            ButtonStackLayout.Margin = new Thickness(0, 0, 0, App.ScreenHeight / 50);
+            ActionButton.HeightRequest = App.ScreenHeight / 11;
 
             // Sizes are proportions of a 1080-wide design, e.g. on a 540-wide screen the QR code
             // is 176.5 and its top margin 59.5.
