@@ -40,14 +40,14 @@ namespace LoyaltyApp.Content.PunchCard
             ButtonStackLayout.Margin = new Thickness(0, 0, 0, App.ScreenHeight / 50);
             ActionButton.HeightRequest = App.ScreenHeight / 11;
 
-            // Sizes are proportions of a 1080-wide design, e.g. on a 540-wide screen the QR code
-            // is 176.5 and its top margin 59.5.
-            var qrMarginPercentage = App.ScreenWidth * 119 / 1080;
-            var qrHeightWidthPercentage = App.ScreenWidth * 353 / 1080;
+            // Sizes are proportions of a 1080-wide design, in whole numbers, e.g. on a 540-wide
+            // screen the QR code is 176 and its top margin 59.
+            var qrMargin = App.ScreenWidth * 119 / 1080;
+            var qrSize = App.ScreenWidth * 353 / 1080;
 
-            QRCode.HeightRequest = qrHeightWidthPercentage;
-            QRCode.WidthRequest = qrHeightWidthPercentage;
-            QRCode.Margin = new Thickness(0, qrMarginPercentage, 0, 0);
+            QRCode.HeightRequest = qrSize;
+            QRCode.WidthRequest = qrSize;
+            QRCode.Margin = new Thickness(0, qrMargin, 0, 0);
 
 
         }
