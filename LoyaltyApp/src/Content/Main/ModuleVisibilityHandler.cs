@@ -142,12 +142,12 @@ namespace LoyaltyApp.Content.Main
             {
                 // Values with no ModuleType member are dropped, so the attribute lookup only runs
                 // on declared members.
-                var visibleModuleIdentifiers = appData.VisibleModules
+                var visibleModuleTypes = appData.VisibleModules
                     .Where(x => Enum.IsDefined(typeof(ModuleType), x))
                     .Select(v => (ModuleType)v)
                     .ToList();
 
-                var moduleIdentifiers = visibleModuleIdentifiers.Select(e => e.GetAttributeOfType<ModuleIdentifierAttribute>().Identifier).ToList();
+                var moduleIdentifiers = visibleModuleTypes.Select(e => e.GetAttributeOfType<ModuleIdentifierAttribute>().Identifier).ToList();
                 var visibleModules = this.Modules
                     .Where(m => m.ShouldBeVisible || moduleIdentifiers.Contains(m.Identifier))
                     .ToList();
