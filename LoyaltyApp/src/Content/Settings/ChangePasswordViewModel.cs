@@ -140,7 +140,7 @@ namespace LoyaltyApp.Content.Settings
         #endregion Commands
 
         /// <summary>
-        /// Adds the validations m.
+        /// Adds the validations.
         /// </summary>
         private void AddValidations()
         {
