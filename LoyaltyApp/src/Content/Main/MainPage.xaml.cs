@@ -28,7 +28,7 @@ namespace LoyaltyApp.Content.Main
             _SessionData = TinyIoCContainer.Current.Resolve<ISessionData>();
             MasterPage.ListView.ItemSelected += ListView_ItemSelected;
 
-            var menuItem = MasterPage.ViewModel.MenuItems.FirstOrDefault(x => x.IsSelected); ;
+            var menuItem = MasterPage.ViewModel.MenuItems.FirstOrDefault(x => x.IsSelected);
             Page page = TinyIoCContainer.Current.Resolve(menuItem.TargetType) as Page;
             page.Title = menuItem.Title;
             page.IconImageSource = menuItem.Icon;

@@ -153,7 +153,7 @@ namespace LoyaltyApp.Content.MobileVerification
                 {
                     ShowErrorToast(string.Format(ResourceStrings.LoyaltyApp_MessagePattern_AlreadyExistsInTheSystem,
                         ResourceStrings.PhoneNumberVerificationPage_PhoneNumber));
-                };
+                }
                 WorkEnded();
             }
             else
