@@ -32,7 +32,7 @@ namespace LoyaltyApp.Content.ManualLogin
         private ISDCountryCodeModel _SelectedCountry;
         private ValidatableObject<string> _PhoneNumber;
         private ValidatableObject<string> _Email;
-        private bool _IsCodeSend;
+        private bool _IsCodeSent;
 
         private string _SelectedSourceName;
 
@@ -101,10 +101,10 @@ namespace LoyaltyApp.Content.ManualLogin
             set { SetField(ref _Email, value); }
         }
 
-        public bool IsCodeSend
+        public bool IsCodeSent
         {
-            get { return _IsCodeSend; }
-            set { SetField(ref _IsCodeSend, value); }
+            get { return _IsCodeSent; }
+            set { SetField(ref _IsCodeSent, value); }
         }
 
         public string SelectedSourceName
@@ -193,7 +193,7 @@ namespace LoyaltyApp.Content.ManualLogin
         }
 
         /// <summary>
-        /// A null or unsuccessful response with no message leaves IsCodeSend false and shows
+        /// A null or unsuccessful response with no message leaves IsCodeSent false and shows
         /// nothing. Reading http.Content assumes the service call itself returned a non-null
         /// result.
         /// </summary>
@@ -203,7 +203,7 @@ namespace LoyaltyApp.Content.ManualLogin
 
             if (http.Content?.Success ?? false)
             {
-                IsCodeSend = true;
+                IsCodeSent = true;
             }
             else if (!string.IsNullOrEmpty(http.Content?.Message))
             {
