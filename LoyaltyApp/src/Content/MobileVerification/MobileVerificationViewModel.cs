@@ -75,7 +75,7 @@ namespace LoyaltyApp.Content.MobileVerification
             get => _VerificationCode;
         }
         public ICommand SendCommand => new Command(OnSend);
-        public ICommand ResendCommand => new Command(OnSendPassword);
+        public ICommand ResendCommand => new Command(OnSendCode);
 
         public MobileVerificationViewModel(ISessionData sessionData, MobileVerificationPageType verificationType)
         {
@@ -153,14 +153,14 @@ namespace LoyaltyApp.Content.MobileVerification
                 {
                     ShowErrorToast(string.Format(ResourceStrings.LoyaltyApp_MessagePattern_AlreadyExistsInTheSystem,
                         ResourceStrings.PhoneNumberVerificationPage_PhoneNumber));
-                };
+                }
                 WorkEnded();
             }
             else
             {
                 if (!IsCodeSent)
                 {
-                    OnSendPassword();
+                    OnSendCode();
                 }
                 else
                 {
@@ -228,7 +228,7 @@ namespace LoyaltyApp.Content.MobileVerification
             }
         }
 
-        private async void OnSendPassword()
+        private async void OnSendCode()
         {
             WorkStart(ResourceStrings.PhoneNumberVerification_SendingCode);
 
